@@ -229,7 +229,7 @@ public class ServerList : SingletonBehaviour<ServerList>
     IEnumerator LoadConfig(Action callback)
     {
 		//local config resource path
-		var filePath = Path.Combine(Application.streamingAssetsPath, "serverlist");
+		var filePath = System.IO.Path.Combine(Application.streamingAssetsPath, "serverlist");
         string json;
 		
         svrs.Clear();

@@ -37,6 +37,10 @@ public class UIView : MonoBehaviour
     {
     }
 
+    public UIView AddView(string prefab) { return AddView(prefab, Vector3.zero, Vector3.one, Quaternion.identity); }
+    public T AddView<T>(string prefab) where T : UIView { return AddView<T>(prefab, Vector3.zero, Vector3.one, Quaternion.identity); }
+    public UIView AddView(GameObject prefab) { return AddView(prefab, Vector3.zero, Vector3.one, Quaternion.identity); }
+
     public T AddView<T>(string prefab, Vector3 position, Vector3 scale, Quaternion rotate) where T : UIView
     {
         UIView view = AddView(prefab, position, scale, rotate);
@@ -69,7 +73,7 @@ public class UIView : MonoBehaviour
         return v;
     }
 
-    public void Move(Vector2 src, Vector2 dst, ScreenAction.ScreenActionFinishDelegate callback)
+    public void Move(Vector2 src, Vector2 dst, ScreenAction.ScreenActionFinishDelegate callback = null)
     {
         ScreenMoveAction action = ScreenAction.StartAction<ScreenMoveAction>(gameObject);
         action.StartAction(src, dst, 0.3f, callback);

@@ -1,0 +1,197 @@
+// Stand-in for the Unity player's screen and touch screen: prints the active UI under the root
+// canvases as an indented tree and takes a user's commands, one a line:
+//   click PATH | type PATH TEXT | type keyboard TEXT | toggle PATH | select PATH INDEX |
+//   wait SECONDS | tap X Y | rotate | show | quit
+// PATH is an object's path from its scene root, or any unique end of it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class Player
+    {
+        public static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>The active object at PATH, or null (a unique end of a path will do; the topmost wins).</summary>
+        public static GameObject Find(string path)
+        {
+            GameObject found = null;
+            foreach (GameObject go in Engine.AllObjects(false))
+            {
+                string full = PathOf(go.transform);
+                if (full == path || full.EndsWith("/" + path)) found = go;
+            }
+            return found;
+        }
+
+        static GameObject Need(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null) throw new ArgumentException("no active object " + path);
+            return go;
+        }
+
+        /// <summary>A tap on the object: pointer down, up and click go to its handlers.</summary>
+        public static void Click(GameObject go)
+        {
+            Selectable s = go.GetComponent<Selectable>();
+            if (s != null && !s.interactable) throw new InvalidOperationException(go.name + " is not interactable");
+            PointerEventData data = new PointerEventData();
+            data.pointerPress = go;
+            foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+        }
+
+        public static void Click(string path) { Click(Need(path)); }
+
+        public static void Type(string path, string text)
+        {
+            if (path == "keyboard")
+            {
+                if (TouchScreenKeyboard.Current == null || !TouchScreenKeyboard.Current.active) throw new InvalidOperationException("no keyboard is open");
+                TouchScreenKeyboard.Current.Submit(text);
+                return;
+            }
+            InputField field = Need(path).GetComponent<InputField>();
+            if (field == null) throw new ArgumentException(path + " is no input field");
+            field.Type(text);
+        }
+
+        public static void Toggle(string path)
+        {
+            Toggle t = Need(path).GetComponent<Toggle>();
+            if (t == null) throw new ArgumentException(path + " is no toggle");
+            t.isOn = !t.isOn;
+        }
+
+        public static void Select(string path, int index)
+        {
+            Dropdown d = Need(path).GetComponent<Dropdown>();
+            if (d == null) throw new ArgumentException(path + " is no dropdown");
+            d.value = index;
+        }
+
+        /// <summary>The active UI under the root canvases, one object a line.</summary>
+        public static string Show()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GameObject root in Engine.Roots())
+                if (root.activeInHierarchy && root.GetComponent<Canvas>() != null) Print(root, 0, sb);
+            return sb.ToString();
+        }
+
+        static void Print(GameObject go, int depth, StringBuilder sb)
+        {
+            List<string> parts = new List<string>();
+            foreach (Component c in go.components)
+            {
+                Behaviour b = c as Behaviour;
+                if (b != null && !b.enabled) continue;
+                if (c is InputField) parts.Add("[input \"" + ((InputField)c).text + "\"]");
+                else if (c is Toggle) parts.Add(((Toggle)c).isOn ? "[x]" : "[ ]");
+                else if (c is Dropdown) parts.Add("[select " + ((Dropdown)c).value + "/" + ((Dropdown)c).options.Count + "]");
+                else if (c is Slider) parts.Add("[slider " + ((Slider)c).value + "]");
+                else if (c is Button) parts.Add(((Button)c).interactable ? "[button]" : "[button off]");
+                else if (c is Text && ((Text)c).text.Length > 0 && go.transform.GetComponentInParent<InputField>() == null)
+                    parts.Add("\"" + ((Text)c).text.Replace("\n", "\\n") + "\"");
+            }
+            bool view = false;
+            foreach (Component c in go.components) view |= c is MonoBehaviour && c.GetType().Assembly != typeof(Player).Assembly;
+            if (parts.Count > 0 || view || depth == 0)
+            {
+                sb.Append(new string(' ', depth * 2)).Append(go.name);
+                if (parts.Count > 0) sb.Append(' ').Append(string.Join(" ", parts));
+                sb.Append('\n');
+                depth++;
+            }
+            foreach (Transform child in go.transform.children)
+                if (child.gameObject.activeSelf && !child.destroyed) Print(child.gameObject, depth, sb);
+        }
+
+        /// <summary>Runs one command line on the main loop; returns what to print.</summary>
+        public static string Execute(string line)
+        {
+            string[] w = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) return string.Empty;
+            try
+            {
+                switch (w[0])
+                {
+                    case "click": Click(w[1]); break;
+                    case "type": Type(w[1], w.Length > 2 ? w[2] : string.Empty); break;
+                    case "toggle": Toggle(w[1]); break;
+                    case "select": Select(w[1], int.Parse(w[2])); break;
+                    case "tap":
+                        string[] xy = (w[1] + " " + (w.Length > 2 ? w[2] : "0")).Split(' ');
+                        Input.Tap(float.Parse(xy[0]), float.Parse(xy[1]));
+                        break;
+                    case "rotate": Screen.Rotate(); break;
+                    case "show": break;
+                    case "quit": Application.Quit(); return string.Empty;
+                    default: return "unknown command: " + w[0] + "\n";
+                }
+            }
+            catch (Exception ex)
+            {
+                return "! " + ex.Message + "\n";
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The console player: reads commands from input on its own thread and runs the loop in
+        /// real time until quit (or the end of a piped script).
+        /// </summary>
+        public static void RunConsole(TextReader input, TextWriter output)
+        {
+            Thread reader = new Thread(() =>
+            {
+                Thread.Sleep(1000);
+                Engine.Post(() => output.Write(Show()));
+                string line;
+                while ((line = input.ReadLine()) != null && !Engine.Quit)
+                {
+                    string cmd = line.Trim();
+                    if (cmd.Length == 0 || cmd.StartsWith("#")) continue;
+                    output.WriteLine("> " + cmd);
+                    if (cmd.StartsWith("wait"))
+                    {
+                        float s;
+                        float.TryParse(cmd.Substring(4).Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s);
+                        Thread.Sleep((int)(s * 1000));
+                    }
+                    using (ManualResetEventSlim done = new ManualResetEventSlim())
+                    {
+                        Engine.Post(() =>
+                        {
+                            string said = cmd.StartsWith("wait") ? string.Empty : Execute(cmd);
+                            output.Write(said);
+                            done.Set();
+                        });
+                        done.Wait();
+                    }
+                    // The frame after a command shows its effect.
+                    Thread.Sleep(200);
+                    using (ManualResetEventSlim shown = new ManualResetEventSlim())
+                    {
+                        Engine.Post(() => { output.Write(Show()); output.Flush(); shown.Set(); });
+                        shown.Wait();
+                    }
+                }
+                Engine.Post(() => Application.Quit());
+            });
+            reader.IsBackground = true;
+            reader.Start();
+            Engine.RunRealtime();
+        }
+    }
+}
