@@ -374,6 +374,17 @@ namespace HttpMessage
         public override string REQUEST { get { return "/lottery.php"; } }
     }
 
+    /// <summary>
+    /// One draw: the reward (bonus item and count) and, for a doll, the prize it put in the cart.
+    /// </summary>
+    public class LotteryResult : HttpResponsePack
+    {
+        public long id;
+        public long itemid;
+        public long bonus;
+        public int count;
+    }
+
     public class UserCatchListRequest : HttpRequestPack
     {
         /// <summary>

@@ -149,6 +149,12 @@ public class WechatLoginRequest : HttpRequestPack {
 	}
 }
 
+/// <summary>
+/// The reply to the chat-app login; it carries what the phone-account login's reply carries.
+/// </summary>
+public class WechatLoginResult : NorvelinLoginResult {
+}
+
 public class AppleRegisterRequest : HttpRequestPack { 
 	public override string REQUEST { get { return "/registerappstore.php"; } }
 	

@@ -199,7 +199,7 @@ namespace UnityEngine
         internal static object Invoke(string className, object target, string method, object[] args)
         {
             object impl = target;
-            if (impl == null && !classes.TryGetValue(className, out impl))
+            if (impl == null && !classes.TryGetValue(className, out impl) && (impl = Discover(className)) == null)
             {
                 Debug.Log("AndroidJava: no stand-in for " + className + "." + method);
                 return null;
@@ -214,6 +214,28 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>A stand-in class marked [JavaClass(name)] in any loaded assembly serves that Java class.</summary>
+        static object Discover(string className)
+        {
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); }
+                catch (ReflectionTypeLoadException) { continue; }
+                foreach (Type t in types)
+                {
+                    foreach (JavaClassAttribute a in t.GetCustomAttributes(typeof(JavaClassAttribute), false))
+                    {
+                        if (a.Name != className) continue;
+                        object impl = Activator.CreateInstance(t);
+                        classes[className] = impl;
+                        return impl;
+                    }
+                }
+            }
+            return null;
+        }
+
         /// <summary>UnitySendMessage: the named object's method runs on the main loop.</summary>
         public static void UnitySendMessage(string objectName, string method, string message)
         {
@@ -224,6 +246,14 @@ namespace UnityEngine
                 else Debug.LogWarning("UnitySendMessage: no object " + objectName);
             });
         }
+    }
+
+    /// <summary>Marks a C# stand-in for the Java class of that name.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class JavaClassAttribute : Attribute
+    {
+        public readonly string Name;
+        public JavaClassAttribute(string name) { Name = name; }
     }
 
     public class AndroidJavaObject : IDisposable
