@@ -25,6 +25,7 @@ namespace TcpMessage
         public static readonly Int16 DEVICE_READY = 1010;
         public static readonly Int16 START_WATCH = 1011;
         public static readonly Int16 STOP_WATCH = 1012;
+        public static readonly Int16 CHECKSTORAGE = 1013;
         public static readonly Int16 BUY_DOLL = 1014;
         public static readonly Int16 ORDER_DISTRIBUTE = 1015;
         public static readonly Int16 VERIFY_RECEIPT = 1016;
@@ -38,6 +39,7 @@ namespace TcpMessage
         public static readonly Int16 CHECKIN = 1024;//签到
         public static readonly Int16 CHECKINSTATUS = 1025;//签到状态
         public static readonly Int16 CHECKINBONUS = 1026;//签到奖励
+        public static readonly Int16 DEVICE_STATUS = 1027;
         public static readonly Int16 PING = 1028;
         public static readonly Int16 KICK_OFF = 1029;
         public static readonly Int16 EXCHANGE = 1030;

@@ -1,0 +1,56 @@
+/// <summary>
+/// Result codes of the game servers (HTTP errcode, TCP result); ErrorMessage gives their texts.
+/// </summary>
+public enum HttpCode
+{
+    SUCCESS = 0,
+    LOGINFAILED = -1,
+    DEVICE_INDEX_INVALID = -2,
+    WAWAJI_INDEX_INVALID = -3,
+    VERIFY_FAIL = -4,
+    BALANCECRORR = -5,
+    SELECTFAILED = -6,
+    ERR_UPDATE_DATABASE = -7,
+    ALREADY_CHECKIN = -8,
+    CHECKIN_DAY_INVALID = -9,
+    IN_PLAY = -10,
+    IN_MAINTENANCE = -16,
+    VERSION_EXCEED = -17,
+    ERR_CHARGE_FEE = -11,
+    ERR_BUY_FEE = -12,
+    SERVER_MAINTAINING = -13,
+    OUTOFSTOCK = -14,
+    IN_PROGRESS = -15,
+    NET_FAILED = -18,
+    ERR_DEVICE_LENGTH = -19,
+    ERR_DB_CONNECT = -20,
+    ERR_DB_FIND_DEVICE = -21,
+    ERR_DB_EXECUTE = -22,
+    ERR_UPLOAD_IMAGE = -23,
+    ERR_IMAGE_CREATEFAILED = -24,
+    ERR_USER_NOT_LOGIN = -25,
+    ERR_DELIVERY_STATUS = -26,
+    ERR_DB_FIND_ITEM = -27,
+    ERR_MAX_ADDRESS = -28,
+    ERR_APPLE_GATEWAY = -29,
+    ERR_POST_REQUEST = -30,
+    ERR_DB_FIND_GUEST = -31,
+    ERR_DB_FIND_DOLL = -32,
+    ERR_DB_FIND_ADDRESS = -33,
+    ERR_DB_FIND_FEE = -34,
+    ERR_FEE_MINUS = -35,
+    ERR_NICKNAME = -36,
+    ERR_NOT_MATCH = -37,
+    ERR_INVALID_REWARDTYPE = -38,
+    ERR_MAX_EXCHANFEETIME = -39,
+    ERR_ACTIVITY_TIMEOUT = -40,
+    ERR_ACTIVITY_OFFLINE = -41,
+    ERR_MINI_NOT_CATCH = -42,
+    ERR_SYSTEM = -43
+}
+
+//TCP result codes
+public enum ERROR
+{
+    SUCC = 0
+}
