@@ -74,7 +74,8 @@ public class ShopInfo
     /// </summary>
     public string GetCameraUrl(int camid)
     {
-        return string.Format("http://{0}:{1}/", camid == 0 ? camera1 : camera2, camid == 0 ? camera1_port : camera2_port);
+        return string.Format("http://{0}:{1}/", camid == 0 ? camera1 : camera2,
+            camid == 0 ? camera1_port : camera2_port);
     }
 
     /// <summary>
@@ -86,7 +87,8 @@ public class ShopInfo
         {
             return index == 0 ? rtmp1 : rtmp2;
         }
-        return string.Format("rtsp://{0}:{1}/", index == 0 ? camera1 : camera2, index == 0 ? camera1_port : camera2_port);
+        return string.Format("rtsp://{0}:{1}/", index == 0 ? camera1 : camera2,
+            index == 0 ? camera1_port : camera2_port);
     }
 
     /// <summary>
