@@ -12,7 +12,7 @@ public class BonusDialog : FadeDialog
 	/// The confirm callback can be null; this still works, since the event starts with an empty
 	/// handler.
 	/// </summary>
-	public static void Show(string title, Dictionary<long, int> bonus, Color backColor, Action confirmCallback)
+	public static void Show(string title, Dictionary<long, int> bonus, Color backColor, Action confirmCallback = null)
 	{
 		var dialog = FadeDialog.Show<BonusDialog> (null, "UI/U_BonusDialog");
 		dialog.background.color = backColor;

@@ -9,7 +9,7 @@ public class EditDialog : FadeDialog
 	protected event Action onCancel = delegate () {};
 	protected event Action<string> onConfirm = delegate(string text) {};
 
-	public static void Show(string title, string placeHolder, string text, Color backColor, Action<string> confirmCallback, Action cancelCallback)
+	public static void Show(string title, string placeHolder, string text, Color backColor, Action<string> confirmCallback, Action cancelCallback = null)
 	{
 		var dialog = FadeDialog.Show<EditDialog> (null, "UI/U_EditDialog");
 		dialog.background.color = backColor;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Android;
-using Norvelin;
 using LitJson;
 using Android;
 using System.Collections;

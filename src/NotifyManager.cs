@@ -1,5 +1,4 @@
 using System;
-using Norvelin;
 using LitJson;
 using UnityEngine;
 using System.Collections.Generic;

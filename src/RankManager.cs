@@ -1,5 +1,4 @@
 using System;
-using Norvelin;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;

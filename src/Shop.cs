@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Option;
 using LitJson;
 using TcpMessage;
-using AssetBundles;
 
 public class Shop : UIView
 {

@@ -166,7 +166,7 @@ public class ShopManager : SingletonBehaviour<ShopManager>, IDataManager {
 	/// The start handlers fire at once and are then cleared. The end handlers are kept until the
 	/// device list arrives, so each caller's pair fires exactly once.
 	/// </summary>
-	public void LoadData(Action loadStart, Action loadEnd) {
+	public void LoadData(Action loadStart = null, Action loadEnd = null) {
 		this.loadStart += loadStart;
 		this.loadEnd += loadEnd;
 		this.loadStart();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Message;
 
 /// <summary>
 /// List entry for a catch record, filled either from a device's history or a user's own history;

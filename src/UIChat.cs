@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Message;
 
 /// <summary>
 /// Opens the native keyboard and sends the typed text as chat to the current room.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Message;
 
 /// <summary>
 /// One daily check-in tile; signed days are faded, the current day is highlighted and spins, other

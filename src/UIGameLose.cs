@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Message;
 
 /// <summary>
 /// Lose result panel with a countdown, a discount hint and replay.

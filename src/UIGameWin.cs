@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Message;
 
 /// <summary>
 /// Win result panel showing the prize for the current game's shop entry.

@@ -103,7 +103,7 @@ public class UIInfo : UIView
 
         share.gameObject.SetActive(false);
         // The external link button appears only when the account config value equals 1.
-        obdavio.gameObject.SetActive(SingletonBehaviour<AccountManager>.getInstance().config.obdavio == 1);
+        obdavio.gameObject.SetActive(SingletonBehaviour<AccountManager>.getInstance().config.yifan == 1);
 
         onAccountLogin();
     }
@@ -122,7 +122,7 @@ public class UIInfo : UIView
 
     private void onObdavio()
     {
-        Application.OpenURL(SingletonBehaviour<MixDataManager>.getInstance().ObdavioUrl);
+        Application.OpenURL(SingletonBehaviour<MixDataManager>.getInstance().YifanUrl);
     }
 
     private void onAccountLogout()

@@ -60,7 +60,7 @@ public class Watching : UIView
 
 		video.Open (CameraSelector.StreamType.VIDEO);
 		queue.text	= string.Format("{0}人", shopInfo.wait);
-		image.SetStatus (shopInfo.Busy ? MultiStatusImage.Status.BUSY : MultiStatusImage.Status.READY);
+		image.SetStatus (shopInfo.Busy ? MultiStatusImage.Status.BOOK : MultiStatusImage.Status.START);
 		play.onClick.AddListener (onPlay);
 
 		watch.text = string.Format("{0}人", shopInfo.watch);
@@ -192,9 +192,9 @@ public class Watching : UIView
 			return;
 		}
 
-		// READY and RESERVATION both start a game, and BOOK asks for a booking. In BUSY nothing is
-		// sent. The button stays disabled until a reply re-enables it or the view changes.
-		if (image.State == MultiStatusImage.Status.RESERVATION || image.State == MultiStatusImage.Status.READY) {
+		// START and RESERVATION both start a game, and BOOK (a busy machine) asks for a booking.
+		// The button stays disabled until a reply re-enables it or the view changes.
+		if (image.State == MultiStatusImage.Status.RESERVATION || image.State == MultiStatusImage.Status.START) {
 			
 			var request	= new TcpMessage.UseGameDeviceRequest ();
 			request.no	= SingletonBehaviour<GameManager>.getInstance().CurrentGame.ToString ();
@@ -219,7 +219,7 @@ public class Watching : UIView
 	{
 		// While this client holds a reservation, busy/ready broadcasts must not overwrite it.
 		if (result.result == 0 && result.no == SingletonBehaviour<GameManager>.getInstance ().CurrentGame && image.State != MultiStatusImage.Status.RESERVATION) {
-			image.SetStatus (result.is_play == 1 ? MultiStatusImage.Status.BUSY : MultiStatusImage.Status.READY);
+			image.SetStatus (result.is_play == 1 ? MultiStatusImage.Status.BOOK : MultiStatusImage.Status.START);
 		}
 	}
 

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The newbie week card's seven days: claimed days are signed, today's tile claims the day's
+/// reward.
+/// </summary>
+public class NewbieWeekCardDialog : FadeDialog
+{
+    [SerializeField]
+    private List<UINewbieWeekCardItem> items = new List<UINewbieWeekCardItem>();
+    /// <summary>
+    /// Coins, free plays, points, and any other item.
+    /// </summary>
+    [SerializeField]
+    private List<Sprite> sprites = new List<Sprite>();
+
+    public static void Show()
+    {
+        FadeDialog.Show(null, "UI/U_NewbieWeekCardDialog");
+    }
+
+    protected override void onCreate()
+    {
+        base.onCreate();
+        CardManager cards = SingletonBehaviour<CardManager>.getInstance();
+        UserCardData data = cards.TodayGetNewbieWeekCard;
+        CardData card = cards[cards.NewbieWeekCardPid];
+        if (data == null || card == null)
+            return;
+        int claimed = Claimed(data);
+        for (int i = 0; i < items.Count && i < card.Bonus.Length; i++)
+        {
+            CheckinBonus bonus = card.Bonus[i];
+            int sprite = bonus.item_id >= ItemManager.MONEY && bonus.item_id <= ItemManager.POINT ? (int)bonus.item_id - 1 : 3;
+            items[i].SetInfo(bonus, i < claimed, i == claimed && !data.IsTodayGet, sprites[sprite]);
+            if (i == claimed)
+                items[i].onCheckin += () => cards.RewardCardRequest(cards.NewbieWeekCardPid, OnClose);
+        }
+    }
+
+    /// <summary>
+    /// Days claimed so far: the card is claimed day by day from the day it was bought.
+    /// </summary>
+    private static int Claimed(UserCardData data)
+    {
+        DateTime bought, last;
+        if (!DateTime.TryParse(data.last_get, out last) || !DateTime.TryParse(data.buy_time, out bought))
+            return 0;
+        return (last.Date - bought.Date).Days + 1;
+    }
+}
