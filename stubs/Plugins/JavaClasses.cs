@@ -36,7 +36,7 @@ public class UnityPluginsJava
         target = gameObject;
         payMethod = onPay;
         authMethod = onAuthorization;
-        return "{\"wxSupport\":" + (WxSupport ? "true" : "false") + ",\"versionCode\":" + VersionCode + ",\"versionName\":\"" + VersionName + "\"}";
+        return "{\"wxSupport\":" + (WxSupport ? "true" : "false") + ",\"versionCode\":\"" + VersionCode + "\",\"versionName\":\"" + VersionName + "\"}";
     }
 
     /// <summary>A random id made once and kept in the app's files, as a device keeps its own.</summary>

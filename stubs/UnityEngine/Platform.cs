@@ -46,7 +46,14 @@ namespace UnityEngine
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+        static string streaming;
+
+        /// <summary>src/StreamingAssets unless set (tests point it at their own server list).</summary>
+        public static string streamingAssetsPath
+        {
+            get { return streaming ?? Path.Combine(dataPath, "StreamingAssets"); }
+            set { streaming = value; }
+        }
 
         public static void OpenURL(string url)
         {

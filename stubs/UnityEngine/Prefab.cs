@@ -157,6 +157,14 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Sets a serialized field as the editor's inspector does (a host building its scenes).</summary>
+        public static void SetField(Object target, string field, object value)
+        {
+            FieldInfo f = FindField(target.GetType(), field);
+            if (f == null) throw new ArgumentException(target.GetType().Name + " has no serialized field " + field);
+            f.SetValue(target, value);
+        }
+
         // ---- loading ----
 
         internal static GameObject Load(string file, string name)

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +16,48 @@ public static class Stage
     {
         Engine.Reset();
         Resources.ClearCache();
+        Prune();
+    }
+
+    /// <summary>
+    /// The program's static events outlive a test's objects: handlers of destroyed objects go, as
+    /// they would with the process that ran them.
+    /// </summary>
+    static void Prune()
+    {
+        List<FieldInfo> fields = new List<FieldInfo>();
+        foreach (Type t in typeof(UIView).Assembly.GetTypes())
+        {
+            if (t.IsGenericTypeDefinition) continue;
+            fields.AddRange(t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+            if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(ResponsePack<>))
+                fields.Add(t.BaseType.GetField("callBack", BindingFlags.Static | BindingFlags.NonPublic));
+        }
+        foreach (FieldInfo f in fields)
+        {
+            Delegate d = f.GetValue(null) as Delegate;
+            if (d == null) continue;
+            Delegate kept = null;
+            foreach (Delegate h in d.GetInvocationList())
+            {
+                UnityEngine.Object o = h.Target as UnityEngine.Object;
+                if ((object)o == null || o != null) kept = Delegate.Combine(kept, h);
+            }
+            f.SetValue(null, kept);
+        }
+    }
+
+    /// <summary>Points the server list at this machine's port and loads it.</summary>
+    public static void Servers(int tcpPort, int httpPort, string method)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "clawgame-tests-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "serverlist"), "[{\"enable\": true, \"name\": \"test\", \"host\": \"127.0.0.1\", \"port\": " + tcpPort
+            + ", \"protocol\": \"http\", \"domain\": \"127.0.0.1:" + httpPort + "\", \"method\": \"" + method + "\", \"notifyUrl\": \"about:blank\", \"readUrl\": \"about:blank\"}]");
+        Application.streamingAssetsPath = dir;
+        bool loaded = false;
+        ServerList.getInstance().Load(() => loaded = true);
+        Assert.True(Engine.RunUntil(() => loaded));
     }
 
     /// <summary>A root canvas as scene "Start" holds one, with the given scale.</summary>
