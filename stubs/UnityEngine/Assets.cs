@@ -234,14 +234,20 @@ namespace UnityEngine
         public string name;
     }
 
-    /// <summary>Records which clip plays; nothing moves.</summary>
+    /// <summary>
+    /// Records which clip plays; nothing moves. A clip lasts `length` seconds; `endMessage`, when
+    /// set, is the clip's end event, sent to the object when it ends.
+    /// </summary>
     public class Animation : Behaviour
     {
         public AnimationClip clip;
         public bool playAutomatically = true;
         public WrapMode wrapMode;
+        public float length = 1f;
+        public string endMessage;
         public string Playing { get; private set; }
         readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+        float endsAt = -1f;
 
         public AnimationClip GetClip(string name)
         {
@@ -251,12 +257,31 @@ namespace UnityEngine
         }
 
         public void AddClip(AnimationClip c, string name) { clips[name] = c; }
-        public bool Play() { Playing = clip != null ? clip.name : string.Empty; return true; }
+        public bool Play() { return Play(clip != null ? clip.name : string.Empty); }
         public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string name) { Playing = name; return true; }
-        public bool Play(string name, PlayMode mode) { Playing = name; return true; }
-        public void Stop() { Playing = null; }
+        public bool Play(string name, PlayMode mode) { return Play(name); }
+
+        public bool Play(string name)
+        {
+            Playing = name;
+            endsAt = Time.time + length;
+            return true;
+        }
+
+        public void Stop() { Playing = null; endsAt = -1f; }
         public bool isPlaying { get { return Playing != null; } }
+
+        void OnEnable()
+        {
+            if (playAutomatically && endMessage != null) Play();
+        }
+
+        void Update()
+        {
+            if (endsAt < 0 || Time.time < endsAt) return;
+            endsAt = -1f;
+            if (!string.IsNullOrEmpty(endMessage)) gameObject.SendMessage(endMessage, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public class Animator : Behaviour

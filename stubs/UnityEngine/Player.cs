@@ -43,12 +43,19 @@ namespace UnityEngine
         public static void Click(GameObject go)
         {
             Selectable s = go.GetComponent<Selectable>();
-            if (s != null && !s.interactable) throw new InvalidOperationException(go.name + " is not interactable");
+            if (s != null && (!s.interactable || !s.enabled)) throw new InvalidOperationException(go.name + " is not interactable");
             PointerEventData data = new PointerEventData();
             data.pointerPress = go;
-            foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-            foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) if (Live(h)) h.OnPointerDown(data);
+            foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) if (Live(h)) h.OnPointerUp(data);
+            foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) if (Live(h)) h.OnPointerClick(data);
+        }
+
+        /// <summary>A disabled component gets no pointer events.</summary>
+        static bool Live(object handler)
+        {
+            Behaviour b = handler as Behaviour;
+            return b == null || b.enabled;
         }
 
         public static void Click(string path) { Click(Need(path)); }

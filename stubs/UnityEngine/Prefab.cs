@@ -149,6 +149,14 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>Fields a prefab file sets (null included), which auto-wiring leaves alone.</summary>
+        static readonly HashSet<string> explicitFields = new HashSet<string>();
+
+        static string Key(object target, string field)
+        {
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(target) + ":" + field;
+        }
+
         static FieldInfo FindField(Type type, string name)
         {
             foreach (FieldInfo f in SerializedFields(type)) if (f.Name == name) return f;
@@ -181,6 +189,7 @@ namespace UnityEngine
             Fill(doc.RootElement, root, root, fill);
             foreach (Action a in fill) a();
             Wire(root, new List<Type>());
+            explicitFields.Clear();
             return root;
         }
 
@@ -188,7 +197,14 @@ namespace UnityEngine
         {
             JsonElement v;
             if (e.TryGetProperty("name", out v)) name = v.GetString();
-            GameObject go = new GameObject(name, true);
+            GameObject go;
+            // A child may be another prefab, copied in whole (a nested prefab).
+            if (e.TryGetProperty("prefab", out v))
+            {
+                go = CopyAsset(Resources.Load<GameObject>(v.GetString()));
+                go.name = name;
+            }
+            else go = new GameObject(name, true);
             if (parent != null)
             {
                 go.transform.m_Parent = parent;
@@ -243,7 +259,8 @@ namespace UnityEngine
             }
             if (e.TryGetProperty("children", out v))
             {
-                int i = 0;
+                // Listed children follow those a nested prefab brought with it.
+                int i = go.transform.children.Count - v.GetArrayLength();
                 foreach (JsonElement ch in v.EnumerateArray()) Fill(ch, go.transform.children[i++].gameObject, root, fill);
             }
         }
@@ -255,6 +272,7 @@ namespace UnityEngine
                 FieldInfo f = properties ? null : FindField(type, p.Name);
                 if (f != null)
                 {
+                    explicitFields.Add(Key(target, f.Name));
                     if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType))
                     {
                         UnityEventBase ev = (UnityEventBase)f.GetValue(target);
@@ -377,6 +395,8 @@ namespace UnityEngine
             return null;
         }
 
+        static readonly string[] EngineParts = { "m_Placeholder", "m_TextComponent", "m_CaptionText", "m_Content" };
+
         /// <summary>Gives every unset Component or GameObject field a child of its own (see above).</summary>
         public static void Wire(GameObject go, List<Type> path)
         {
@@ -387,14 +407,16 @@ namespace UnityEngine
                 foreach (FieldInfo f in SerializedFields(c.GetType()))
                 {
                     Type ft = f.FieldType;
-                    if (f.GetValue(c) as Object != null) continue;
+                    if (f.GetValue(c) as Object != null || explicitFields.Contains(Key(c, f.Name))) continue;
+                    // Of the engine's own UI fields only the parts a script reaches are made.
+                    if (f.DeclaringType.Assembly == typeof(Prefab).Assembly && Array.IndexOf(EngineParts, f.Name) < 0) continue;
                     if (ft == typeof(Sprite) || ft == typeof(Texture2D) || ft == typeof(AudioClip))
                     {
                         f.SetValue(c, Resources.Load(f.Name, ft));
                         continue;
                     }
                     if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
-                    Type ct = ConcreteType(ft);
+                    Type ct = f.Name == "m_Placeholder" ? typeof(UI.Text) : ConcreteType(ft);
                     if (ct.IsAbstract || ct == typeof(Camera) || path.Contains(ct) || ct.IsAssignableFrom(c.GetType())) continue;
                     Transform existing = go.transform.Find(f.Name);
                     GameObject child = existing != null ? existing.gameObject : new GameObject(f.Name, go.isAsset);
@@ -423,6 +445,22 @@ namespace UnityEngine
 
         internal static GameObject Clone(GameObject source, Transform parent)
         {
+            GameObject copy = CopyAsset(source);
+            copy.name = source.name + "(Clone)";
+            Prefab.SetAsset(copy, false);
+            if (parent != null)
+            {
+                copy.transform.m_Parent = parent;
+                parent.children.Add(copy.transform);
+            }
+            else Engine.AddRoot(copy);
+            if (copy.activeInHierarchy) Engine.Activate(copy);
+            return copy;
+        }
+
+        /// <summary>A dormant deep copy: serialized fields re-pointed into the copy, nothing awake.</summary>
+        static GameObject CopyAsset(GameObject source)
+        {
             Dictionary<object, object> map = new Dictionary<object, object>();
             GameObject copy = CopyTree(source, map);
             foreach (KeyValuePair<object, object> pair in map)
@@ -433,16 +471,6 @@ namespace UnityEngine
                 foreach (FieldInfo f in SerializedFields(from.GetType()))
                     f.SetValue(to, CopyValue(f.GetValue(from), f.FieldType, map));
             }
-            copy.name = source.name + "(Clone)";
-            copy.isAsset = false;
-            Prefab.SetAsset(copy, false);
-            if (parent != null)
-            {
-                copy.transform.m_Parent = parent;
-                parent.children.Add(copy.transform);
-            }
-            else Engine.AddRoot(copy);
-            if (copy.activeInHierarchy) Engine.Activate(copy);
             return copy;
         }
 
