@@ -268,20 +268,40 @@ namespace ServerStandIn
                 case 1032:
                     Send(c, 1032, new JsonObject { ["money"] = a.money, ["card"] = Arr(a.cards) });
                     break;
+                case 1013:
+                    Send(c, 1013, new JsonObject { ["list"] = Stocks() });
+                    break;
+                case 1027:
+                    Send(c, 1027, new JsonObject { ["device"] = Devices() });
+                    break;
                 case 1036:
-                    JsonArray devices = new JsonArray();
-                    JsonArray stocks = new JsonArray();
-                    foreach (Machine x in machines.Values)
-                    {
-                        devices.Add(new JsonObject { ["index"] = x.no, ["busy"] = x.holder != 0 ? 1 : 0, ["flag"] = x.flag, ["waits"] = x.queue.Count, ["monitor"] = x.watchers.Count });
-                        stocks.Add(new JsonObject { ["id"] = x.model, ["point"] = x.fee, ["buy"] = L(Item(x.model)["pricegold"]), ["drop"] = catches.Count(k => L(k["dolls"]) == x.model) });
-                    }
-                    Send(c, 1036, new JsonObject { ["devices"] = devices, ["stocks"] = stocks });
+                    Send(c, 1036, new JsonObject { ["devices"] = Devices(), ["stocks"] = Stocks() });
                     break;
                 case 1040:
                     Chat(c, a, L(req["roomid"]), (string)req["chat_context"] ?? string.Empty);
                     break;
             }
+        }
+
+        JsonArray Devices()
+        {
+            JsonArray devices = new JsonArray();
+            foreach (Machine x in machines.Values)
+            {
+                devices.Add(new JsonObject { ["index"] = x.no, ["busy"] = x.holder != 0 ? 1 : 0, ["flag"] = x.flag, ["waits"] = x.queue.Count, ["monitor"] = x.watchers.Count });
+            }
+            return devices;
+        }
+
+        /// <summary>Per machine's item: fee (point), price to buy outright (buy) and dolls won so far (drop).</summary>
+        JsonArray Stocks()
+        {
+            JsonArray stocks = new JsonArray();
+            foreach (Machine x in machines.Values)
+            {
+                stocks.Add(new JsonObject { ["id"] = x.model, ["point"] = x.fee, ["buy"] = L(Item(x.model)["pricegold"]), ["drop"] = catches.Count(k => L(k["dolls"]) == x.model) });
+            }
+            return stocks;
         }
 
         /// <summary>TCP 1000: the account and token of the HTTP login; another connection of the account is kicked off (1029).</summary>
