@@ -8,7 +8,8 @@ using UnityEngine;
 /// <summary>
 /// Downloads files through WWW and hands them back as Texture2D, Sprite or text. With cache set, a
 /// file is kept under persistentDataPath/cache (named by its url) and later loads read it from
-/// there. The callback always runs, with null when the download failed.
+/// there. A url without a scheme is a path on the current game server. The callback always runs,
+/// with null when the download failed.
 /// </summary>
 public class FileManager : SingletonBehaviour<FileManager>
 {
@@ -54,6 +55,11 @@ public class FileManager : SingletonBehaviour<FileManager>
         {
             done(null);
             yield break;
+        }
+        if (!url.Contains("://"))
+        {
+            ServerList.ServerInfo server = SingletonBehaviour<ServerList>.getInstance().CurrentServer;
+            url = server.Protocol + "://" + server.Domain + (url.StartsWith("/") ? url : "/" + url);
         }
         string file = CacheFile(url);
         if (cache && File.Exists(file))

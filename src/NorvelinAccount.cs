@@ -143,6 +143,9 @@ public class NorvelinAccount : UIView
         share.onWxShareTimeline += onWxShareTimeline;
         share.Hide();
 
+        upgrade.onUpgradeCancel += onShareCancel;
+        upgrade.Hide();
+
         errBoard.gameObject.SetActive(false);
     }
 

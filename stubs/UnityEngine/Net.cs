@@ -41,7 +41,10 @@ namespace UnityEngine
         public static void Set(string name, string address) { map[name] = address; }
         public static void Clear() { map.Clear(); }
 
-        internal static bool IsMapped(string host) { return map.ContainsKey(host); }
+        static readonly HashSet<string> targets = new HashSet<string>();
+
+        /// <summary>An address that a named host was sent to.</summary>
+        internal static bool IsTarget(string authority) { lock (targets) return targets.Contains(authority); }
 
         public static string Resolve(string url)
         {
@@ -53,6 +56,7 @@ namespace UnityEngine
             string[] hp = to.Split(':');
             b.Host = hp[0];
             if (hp.Length > 1) b.Port = int.Parse(hp[1]);
+            lock (targets) targets.Add(b.Uri.Authority);
             return b.Uri.ToString();
         }
     }
@@ -89,7 +93,7 @@ namespace UnityEngine
         {
             // Only a name from the hosts setting is let through with the stand-in's own certificate.
             ServerCertificateCustomValidationCallback = (req, cert, chain, errors) =>
-                errors == SslPolicyErrors.None || Hosts.IsMapped(req.RequestUri.Host)
+                errors == SslPolicyErrors.None || Hosts.IsTarget(req.RequestUri.Authority)
         }) { Timeout = TimeSpan.FromSeconds(30) };
 
         volatile bool done;

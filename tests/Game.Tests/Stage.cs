@@ -50,14 +50,27 @@ public static class Stage
     /// <summary>Points the server list at this machine's port and loads it.</summary>
     public static void Servers(int tcpPort, int httpPort, string method)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "clawgame-tests-" + System.Guid.NewGuid().ToString("N"));
+        ServerList(tcpPort, httpPort, method);
+        bool loaded = false;
+        global::ServerList.getInstance().Load(() => loaded = true);
+        Assert.True(Engine.RunUntil(() => loaded));
+    }
+
+    /// <summary>A fresh folder of this machine's for the test's files.</summary>
+    public static string Folder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "clawgame-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>Writes the server list the program reads, pointing at this machine's ports.</summary>
+    public static void ServerList(int tcpPort, int httpPort, string method)
+    {
+        string dir = Folder();
         File.WriteAllText(Path.Combine(dir, "serverlist"), "[{\"enable\": true, \"name\": \"test\", \"host\": \"127.0.0.1\", \"port\": " + tcpPort
             + ", \"protocol\": \"http\", \"domain\": \"127.0.0.1:" + httpPort + "\", \"method\": \"" + method + "\", \"notifyUrl\": \"about:blank\", \"readUrl\": \"about:blank\"}]");
         Application.streamingAssetsPath = dir;
-        bool loaded = false;
-        ServerList.getInstance().Load(() => loaded = true);
-        Assert.True(Engine.RunUntil(() => loaded));
     }
 
     /// <summary>A root canvas as scene "Start" holds one, with the given scale.</summary>
