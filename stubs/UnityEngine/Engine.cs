@@ -26,7 +26,9 @@ namespace UnityEngine
         public static void Reset()
         {
             lock (mainQueue) mainQueue.Clear();
-            foreach (GameObject go in roots.ToArray()) DestroyNow(go);
+            // Objects made while others are destroyed (a singleton asked for in OnDestroy) go too.
+            for (int pass = 0; pass < 10 && roots.Count > 0; pass++)
+                foreach (GameObject go in roots.ToArray()) DestroyNow(go);
             roots.Clear();
             destroyQueue.Clear();
             pendingStart.Clear();

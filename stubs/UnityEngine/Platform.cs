@@ -171,14 +171,17 @@ namespace UnityEngine
     public static class Debug
     {
         /// <summary>Log lines at or above this level go to stderr (Log shows everything).</summary>
-        public static LogType Level = LogType.Warning;
+        public static LogType Level = Environment.GetEnvironmentVariable("GAME_LOG") != null ? LogType.Log : LogType.Warning;
         public static event Action<string, LogType> logMessageReceived;
 
         static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
             if (logMessageReceived != null) logMessageReceived(text, type);
-            if (type <= Level) Console.Error.WriteLine("[" + type + "] " + text);
+            if (type > Level) return;
+            string log = Environment.GetEnvironmentVariable("GAME_LOG");
+            if (log != null && log.Contains("/")) File.AppendAllText(log, "[" + type + "] " + text + "\n");
+            else Console.Error.WriteLine("[" + type + "] " + text);
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }

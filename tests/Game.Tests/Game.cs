@@ -13,10 +13,13 @@ public sealed class Game : IDisposable
 {
     public readonly GameServer Server;
 
-    public Game(Action<GameServer> setup = null, bool badHttpPort = false)
+    /// <param name="sdkCache">What the account SDK remembers from an earlier run (sdk.cache).</param>
+    public Game(Action<GameServer> setup = null, bool badHttpPort = false, string sdkCache = null)
     {
         Stage.Fresh();
         Application.persistentDataPath = Stage.Folder();
+        if (sdkCache != null)
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "sdk.cache"), sdkCache);
         Server = new GameServer(new ServerSettings { httpPort = 0, tcpPort = 0, sdkPort = 0, seed = Path.Combine(AppContext.BaseDirectory, "seed.json") });
         if (setup != null) setup(Server);
         Server.Start();

@@ -82,4 +82,20 @@ public class RuleTests
         list = cards.GetUserCards(CardManager.DESCEND_USER);
         Assert.Equal(new long[] { 8, 9, -2 }, list.ConvertAll(c => c.id).ToArray());
     }
+
+    [Fact]
+    public void AWonDollMustBeOrderedWithinSevenDaysOfItsCatch()
+    {
+        Stage.Fresh();
+        Stage.Canvas(1f);
+        new GameObject("TimeManager").AddComponent<TimeManager>();
+        UIView root = new GameObject("Root").AddComponent<UIView>();
+        UICartItem row = root.AddView<UICartItem>("UI/U_CartItem");
+        row.SetInfo(new CartData { NO = 1, ID = 101, TIME = System.DateTime.Now.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss") }, 5);
+        Engine.Step(0.05f);
+        Assert.Contains(">5天22小时</color>内下单", Player.Find("U_CartItem/expire").GetComponent<UnityEngine.UI.Text>().text);
+        row.SetInfo(new CartData { NO = 2, ID = 101, TIME = System.DateTime.Now.AddDays(-7).AddMinutes(3).ToString("yyyy-MM-dd HH:mm:ss") }, 5);
+        Engine.Step(0.05f);
+        Assert.Contains(">2分钟", Player.Find("U_CartItem/expire").GetComponent<UnityEngine.UI.Text>().text);
+    }
 }

@@ -17,6 +17,11 @@ public static class Stage
         Engine.Reset();
         Resources.ClearCache();
         Prune();
+        // What the program keeps in statics starts over, as in a new process.
+        NorvelinAccount.data = new NorvelinAccount.Account();
+        Shop.showHideID = false;
+        RegWords.words = new List<string>();
+        typeof(Shop).GetField("lastShop", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0L);
     }
 
     /// <summary>

@@ -31,3 +31,51 @@ public class StartTests
         }
     }
 }
+
+public class StartPathTests
+{
+    [Fact]
+    public void ACachedGuestSignsInStraightThroughTheDeviceLogin()
+    {
+        using (Game game = new Game(null, false, "{\"platform\":1,\"autoLogin\":true}"))
+        {
+            Assert.True(game.Wait("U_Shop", 30f), Player.Show());
+            Assert.Null(Player.Find("U_NorvelinSDK"));
+            Assert.False(AccountManager.getInstance().isPlatformAccount);
+            Assert.True(AccountManager.getInstance().AccountID > 0);
+        }
+    }
+
+    [Fact]
+    public void TurningTheScreenAppliesTheOtherOrientationToTheCanvasAndThePrefabs()
+    {
+        using (Game game = new Game())
+        {
+            game.LogOn();
+            RectTransform list = (RectTransform)Player.Find("U_Shop/List").transform;
+            RectTransform root = (RectTransform)UIRoot.Root.transform;
+            Assert.Equal(new Vector2(1000, 1200), list.rect.size);
+            Assert.Equal(new Vector2(1080, 1920), root.rect.size);
+            Player.Execute("rotate");
+            Engine.Run(0.2f);
+            Assert.Equal(new Vector2(1200, 800), list.rect.size);
+            Assert.Equal(new Vector2(1920, 1080), root.rect.size);
+            Player.Execute("rotate");
+            Engine.Run(0.2f);
+            Assert.Equal(new Vector2(1000, 1200), list.rect.size);
+        }
+    }
+
+    [Fact]
+    public void AConfigReplyWithAnErrorLeavesTheLoginScreenWaitingWithNoDialog()
+    {
+        using (Game game = new Game(null, true))
+        {
+            Engine.Run(5f);
+            Assert.NotEqual(0, AccountManager.getInstance().config.errcode);
+            Assert.NotNull(Player.Find("U_Login"));
+            Assert.Null(Player.Find("U_NorvelinSDK"));
+            Assert.Null(Player.Find("U_MessageDialog"));
+        }
+    }
+}
