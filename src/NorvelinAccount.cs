@@ -225,11 +225,11 @@ public class NorvelinAccount : UIView
                 errMsg.text = "手机号码不存在";
                 break;
             case "isv.BUSINESS_LIMIT_CONTROL":
-                errBoard.gameObject.SetActive(false);
+                errBoard.gameObject.SetActive(true);
                 errMsg.text = "请求验证码太频繁，请稍后再试";
                 break;
             case "isv.BUSINESS_OK":
-                errBoard.gameObject.SetActive(false);
+                errBoard.gameObject.SetActive(true);
                 errMsg.text = "电话已呼出，会告知验证码，请注意接听";
                 break;
             default:
@@ -239,7 +239,7 @@ public class NorvelinAccount : UIView
 
         yield return new WaitForSeconds(30f);
 
-        errMsg.gameObject.SetActive(false);
+        errBoard.gameObject.SetActive(false);
     }
 
     public void Authorize(bool useGuest, Action<string> callback)
