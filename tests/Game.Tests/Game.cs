@@ -14,10 +14,11 @@ public sealed class Game : IDisposable
     public readonly GameServer Server;
 
     /// <param name="sdkCache">What the account SDK remembers from an earlier run (sdk.cache).</param>
-    public Game(Action<GameServer> setup = null, bool badHttpPort = false, string sdkCache = null)
+    /// <param name="folder">The persistent folder of an earlier run, to start again with its files.</param>
+    public Game(Action<GameServer> setup = null, bool badHttpPort = false, string sdkCache = null, string folder = null)
     {
         Stage.Fresh();
-        Application.persistentDataPath = Stage.Folder();
+        Application.persistentDataPath = folder ?? Stage.Folder();
         if (sdkCache != null)
             File.WriteAllText(Path.Combine(Application.persistentDataPath, "sdk.cache"), sdkCache);
         Server = new GameServer(new ServerSettings { httpPort = 0, tcpPort = 0, sdkPort = 0, seed = Path.Combine(AppContext.BaseDirectory, "seed.json") });
