@@ -213,9 +213,9 @@ public class Lottery : UIView
 
     IEnumerator getLottery()
     {
-        // The previous draw's result is cleared. lottery.id is not, so onStopGame would still see
-        // the old winner.
+        // The previous draw's result is cleared, so a refused draw lands as a miss.
         lottery.errcode = 0;
+        lottery.id = 0;
         lottery.bonus = 0;
         lottery.count = 0;
         yield return new WaitForEndOfFrame();
