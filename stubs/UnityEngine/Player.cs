@@ -2,7 +2,7 @@
 // canvases as an indented tree and takes a user's commands, one a line:
 //   click PATH | type PATH TEXT | type keyboard TEXT | toggle PATH | select PATH INDEX |
 //   wait SECONDS | tap X Y | rotate | show | quit
-// PATH is an object's path from its scene root, or any unique end of it.
+// PATH is an object's path from its scene root, or any end of it; PATH[n] picks the n-th match.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,16 +20,27 @@ namespace UnityEngine
             return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
         }
 
-        /// <summary>The active object at PATH, or null (a unique end of a path will do; the topmost wins).</summary>
+        /// <summary>
+        /// The active object at PATH, or null. Any end of a path will do; of several matches the
+        /// topmost wins, or "PATH[n]" picks the n-th from the top of the tree (rows of a list).
+        /// </summary>
         public static GameObject Find(string path)
         {
-            GameObject found = null;
+            int n = 0;
+            if (path.EndsWith("]") && path.Contains("["))
+            {
+                int at = path.LastIndexOf('[');
+                n = int.Parse(path.Substring(at + 1, path.Length - at - 2));
+                path = path.Substring(0, at);
+            }
+            List<GameObject> found = new List<GameObject>();
             foreach (GameObject go in Engine.AllObjects(false))
             {
                 string full = PathOf(go.transform);
-                if (full == path || full.EndsWith("/" + path)) found = go;
+                if (full == path || full.EndsWith("/" + path)) found.Add(go);
             }
-            return found;
+            if (n > 0) return n <= found.Count ? found[n - 1] : null;
+            return found.Count > 0 ? found[found.Count - 1] : null;
         }
 
         static GameObject Need(string path)

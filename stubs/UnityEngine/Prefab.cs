@@ -417,7 +417,7 @@ namespace UnityEngine
                     }
                     if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
                     Type ct = f.Name == "m_Placeholder" ? typeof(UI.Text) : ConcreteType(ft);
-                    if (ct.IsAbstract || ct == typeof(Camera) || path.Contains(ct) || ct.IsAssignableFrom(c.GetType())) continue;
+                    if (ct.IsAbstract || ct == typeof(Camera) || path.Contains(ct)) continue;
                     Transform existing = go.transform.Find(f.Name);
                     GameObject child = existing != null ? existing.gameObject : new GameObject(f.Name, go.isAsset);
                     if (existing == null)
