@@ -44,6 +44,9 @@ namespace ServerStandIn
             public HashSet<Conn> watchers = new HashSet<Conn>();
         }
 
+        static readonly string[] Directions = { "Up", "Down", "Left", "Right" };
+        readonly List<string> claw = new List<string>();
+
         TcpListener listener;
         bool refuseTcp;
         readonly List<Conn> conns = new List<Conn>();
@@ -182,6 +185,7 @@ namespace ServerStandIn
             if (a == null) return;
             Machine m;
             machines.TryGetValue(L(req["no"]), out m);
+            if (cmd >= 1005 && cmd <= 1007) claw.Add((cmd + " " + req["no"] + " " + req["cmd"]).Trim());
             switch (cmd)
             {
                 case 1001:
@@ -213,7 +217,7 @@ namespace ServerStandIn
                     Use(c, a, m);
                     break;
                 case 1005:
-                    if (m != null && m.round != null && m.round.guest == a.guestno) m.round.moves++;
+                    if (m != null && m.round != null && m.round.guest == a.guestno && Directions.Contains((string)req["cmd"])) m.round.moves++;
                     break;
                 case 1007:
                     CatchDoll(m, a);
@@ -372,7 +376,7 @@ namespace ServerStandIn
 
         /// <summary>
         /// TCP 1007: the result follows after resultDelayMs. NextCatch decides it once; otherwise the
-        /// rule: a catch wins when the claw was moved (1005) and the play is the machine's
+        /// rule: a catch wins when the claw was moved (1005 with a direction) and the play is the machine's
         /// winEvery-th.
         /// </summary>
         void CatchDoll(Machine m, Account a)
@@ -691,6 +695,27 @@ namespace ServerStandIn
                 Machine m = machines[room];
                 JsonObject msg = new JsonObject { ["roomid"] = room, ["chat_context"] = text, ["nickname"] = nickname };
                 foreach (Conn c in m.watchers.Union(conns.Where(x => x.guest == m.holder && m.holder != 0)).ToList()) Send(c, 1040, msg);
+            }
+        }
+
+        /// <summary>The claw commands received so far: "1005 NO MOVE", "1006 NO MOVE", "1007 NO".</summary>
+        public string[] ClawCommands()
+        {
+            lock (gate) return claw.ToArray();
+        }
+
+        /// <summary>Another player takes the machine (busy, 1035), or leaves it to the first booked player (1010).</summary>
+        public void Occupy(long no, long guestno, bool on)
+        {
+            lock (gate)
+            {
+                Machine m = machines[no];
+                if (!on) Release(m);
+                else
+                {
+                    m.holder = guestno;
+                    Changed(m);
+                }
             }
         }
 

@@ -144,6 +144,8 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
+        /// <summary>Art the project does not hold: the player prints its name.</summary>
+        internal bool placeholder;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
@@ -162,6 +164,7 @@ namespace UnityEngine
             tex.name = name;
             Sprite s = Create(tex, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
             s.name = name;
+            s.placeholder = true;
             return s;
         }
     }

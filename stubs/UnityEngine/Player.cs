@@ -107,6 +107,7 @@ namespace UnityEngine
                 else if (c is Toggle) parts.Add(((Toggle)c).isOn ? "[x]" : "[ ]");
                 else if (c is Dropdown) parts.Add("[select " + ((Dropdown)c).value + "/" + ((Dropdown)c).options.Count + "]");
                 else if (c is Slider) parts.Add("[slider " + ((Slider)c).value + "]");
+                else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.placeholder) parts.Add("<" + ((Image)c).sprite.name + ">");
                 else if (c is Button) parts.Add(((Button)c).interactable ? "[button]" : "[button off]");
                 else if (c is Text && ((Text)c).text.Length > 0 && go.transform.GetComponentInParent<InputField>() == null)
                     parts.Add("\"" + ((Text)c).text.Replace("\n", "\\n") + "\"");
