@@ -56,6 +56,8 @@ public class FileManager : SingletonBehaviour<FileManager>
             done(null);
             yield break;
         }
+        // An item's icon names its animation frames, joined by ',' or ';': the first stands for it.
+        url = url.Split(',', ';')[0];
         if (!url.Contains("://"))
         {
             ServerList.ServerInfo server = SingletonBehaviour<ServerList>.getInstance().CurrentServer;

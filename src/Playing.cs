@@ -254,6 +254,7 @@ public class Playing : UIView
         back.gameObject.SetActive(true);
 		clock.SetActive(false);
 		image.SetStatus(MultiStatusImage.Status.START);
+		StopAllCoroutines();
 		waitResult.SetActive(false);
 	}
 
@@ -303,6 +304,7 @@ public class Playing : UIView
 		back.gameObject.SetActive(true);
 		clock.SetActive(false);
 		image.SetStatus(MultiStatusImage.Status.PLAYING);
+		StopAllCoroutines();
 		waitResult.SetActive(false);
 	}
 
@@ -409,8 +411,7 @@ public class Playing : UIView
 			ctrlList[1].interactable = true;
 			ctrlList[2].interactable = true;
 			ctrlList[3].interactable = true;
-			// Control 4 stays disabled when play begins. Only indices 0 to 3 are enabled.
-			ctrlList[4].interactable = false;
+			ctrlList[4].interactable = true;
 		}
 		else
 		{
@@ -508,8 +509,7 @@ public class Playing : UIView
 	}
 
 	/// <summary>
-	/// waitResult is hidden again by the result handlers. Note that if a result arrives inside the
-	/// 5 s delay, the panel still appears afterwards.
+	/// waitResult is hidden again by the result handlers, which also stop a pending one.
 	/// </summary>
 	private IEnumerator showWait()
 	{
