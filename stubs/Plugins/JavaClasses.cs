@@ -75,10 +75,10 @@ public class UnityPluginsJava
     public void WxWebShareMsg(object activity, string url, string title, string description, string thumb) { Shares.Add("web msg " + url); }
     public void WxWebShareTimeline(object activity, string url, string title, string description, string thumb) { Shares.Add("web timeline " + url); }
 
-    /// <summary>The camera and the album hand back a blank picture as base64.</summary>
+    /// <summary>The camera and the album hand back a blank picture: {errcode, width, height, base64}.</summary>
     public void OpenCamera(object activity, string gameObject, string callback)
     {
-        AndroidJava.UnitySendMessage(gameObject, callback, Convert.ToBase64String(new Texture2D(64, 64).EncodeToPNG()));
+        AndroidJava.UnitySendMessage(gameObject, callback, "{\"errcode\":0,\"width\":64,\"height\":64,\"base64\":\"" + Convert.ToBase64String(new Texture2D(64, 64).EncodeToPNG()) + "\"}");
     }
 
     public void OpenAlbum(object activity, string gameObject, string callback) { OpenCamera(activity, gameObject, callback); }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player's screen and touch screen: prints the active UI under the root
 // canvases as an indented tree and takes a user's commands, one a line:
 //   click PATH | type PATH TEXT | type keyboard TEXT | toggle PATH | select PATH INDEX |
-//   wait SECONDS | tap X Y | rotate | show | quit
+//   drag PATH FRACTION | wait SECONDS | tap X Y | rotate | show | quit
 // PATH is an object's path from its scene root, or any unique end of it.
 using System;
 using System.Collections.Generic;
@@ -80,6 +80,21 @@ namespace UnityEngine
             t.isOn = !t.isOn;
         }
 
+        /// <summary>A drag on the object to the given fraction of its width, e.g. a slider's seek.</summary>
+        public static void Drag(string path, float fraction)
+        {
+            GameObject go = Need(path);
+            Selectable s = go.GetComponent<Selectable>();
+            if (s != null && !s.interactable) throw new InvalidOperationException(go.name + " is not interactable");
+            Vector3[] c = new Vector3[4];
+            ((RectTransform)go.transform).GetWorldCorners(c);
+            PointerEventData data = new PointerEventData();
+            data.pointerPress = go;
+            data.position = new Vector2(c[0].x + (c[2].x - c[0].x) * fraction, (c[0].y + c[2].y) * 0.5f);
+            foreach (IInitializePotentialDragHandler h in go.GetComponents<IInitializePotentialDragHandler>()) if (Live(h)) h.OnInitializePotentialDrag(data);
+            foreach (IDragHandler h in go.GetComponents<IDragHandler>()) if (Live(h)) h.OnDrag(data);
+        }
+
         public static void Select(string path, int index)
         {
             Dropdown d = Need(path).GetComponent<Dropdown>();
@@ -138,6 +153,7 @@ namespace UnityEngine
                     case "type": Type(w[1], w.Length > 2 ? w[2] : string.Empty); break;
                     case "toggle": Toggle(w[1]); break;
                     case "select": Select(w[1], int.Parse(w[2])); break;
+                    case "drag": Drag(w[1], float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "tap":
                         string[] xy = (w[1] + " " + (w.Length > 2 ? w[2] : "0")).Split(' ');
                         Input.Tap(float.Parse(xy[0]), float.Parse(xy[1]));
