@@ -7,7 +7,7 @@ using Xunit;
 public class WatchPlayJobTests
 {
     /// <summary>Steps in small frames, so that a server's real-time reply comes early in game time.</summary>
-    static bool Until(Func<bool> condition)
+    internal static bool Until(Func<bool> condition)
     {
         return Engine.RunUntil(condition, 15f, 0.01f);
     }
@@ -18,7 +18,7 @@ public class WatchPlayJobTests
     }
 
     /// <summary>Taps the lobby tile of machine no: 1001 goes out behind the loading dialog.</summary>
-    static void Enter(Game game, long no)
+    internal static void Enter(Game game, long no)
     {
         foreach (UIShopItem tile in Player.Find("U_Shop").GetComponentsInChildren<UIShopItem>())
             if (tile.ID == no)
