@@ -53,14 +53,15 @@ public class NewAddress : UIView
 
     private void CreateAddress()
     {
-        // The address is added without waiting for a result; the form moves on to the address list
-        // at once.
+        // The form moves on to the address list once the server has answered, so the list holds
+        // the new address.
         SingletonBehaviour<AddressManager>.getInstance().AddAddress(
-            username.text, tel.text, CityNameManager.Province(province.value), CityNameManager.City(province.value, city.value), zipCode.text, addr.text, null
-        );
-        UIView view = UIRoot.Root.AddView("UI/U_Address", Vector3.zero, Vector3.one, Quaternion.identity);
-        view.Move(new Vector2(-ScreenMonitor.Width, 0), Vector2.zero, null);
-        Move(Vector2.zero, new Vector2(ScreenMonitor.Width, 0), RemoveView);
+            username.text, tel.text, CityNameManager.Province(province.value), CityNameManager.City(province.value, city.value), zipCode.text, addr.text, delegate(AddAddressResult result)
+            {
+                UIView view = UIRoot.Root.AddView("UI/U_Address", Vector3.zero, Vector3.one, Quaternion.identity);
+                view.Move(new Vector2(-ScreenMonitor.Width, 0), Vector2.zero, null);
+                Move(Vector2.zero, new Vector2(ScreenMonitor.Width, 0), RemoveView);
+            });
     }
     
     private void OnProvinceChanged(int val)

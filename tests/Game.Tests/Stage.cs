@@ -69,12 +69,13 @@ public static class Stage
         return dir;
     }
 
-    /// <summary>Writes the server list the program reads, pointing at this machine's ports.</summary>
+    /// <summary>Writes the server list the program reads, pointing at this machine's ports, beside the city names.</summary>
     public static void ServerList(int tcpPort, int httpPort, string method)
     {
         string dir = Folder();
         File.WriteAllText(Path.Combine(dir, "serverlist"), "[{\"enable\": true, \"name\": \"test\", \"host\": \"127.0.0.1\", \"port\": " + tcpPort
             + ", \"protocol\": \"http\", \"domain\": \"127.0.0.1:" + httpPort + "\", \"method\": \"" + method + "\", \"notifyUrl\": \"about:blank\", \"readUrl\": \"about:blank\"}]");
+        File.Copy(Path.Combine(Application.dataPath, "StreamingAssets", "citynames"), Path.Combine(dir, "citynames"));
         Application.streamingAssetsPath = dir;
     }
 
