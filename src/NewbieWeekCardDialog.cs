@@ -16,9 +16,13 @@ public class NewbieWeekCardDialog : FadeDialog
     [SerializeField]
     private List<Sprite> sprites = new List<Sprite>();
 
+    /// <summary>
+    /// Both the login sync (1032) and the lobby's start ask for it: it opens once.
+    /// </summary>
     public static void Show()
     {
-        FadeDialog.Show(null, "UI/U_NewbieWeekCardDialog");
+        if (FindObjectOfType<NewbieWeekCardDialog>() == null)
+            FadeDialog.Show(null, "UI/U_NewbieWeekCardDialog");
     }
 
     protected override void onCreate()
@@ -30,9 +34,10 @@ public class NewbieWeekCardDialog : FadeDialog
         if (data == null || card == null)
             return;
         int claimed = Claimed(data);
-        for (int i = 0; i < items.Count && i < card.Bonus.Length; i++)
+        // A card listing fewer days than tiles gives its last day's reward on the days after.
+        for (int i = 0; i < items.Count && card.Bonus.Length > 0; i++)
         {
-            CheckinBonus bonus = card.Bonus[i];
+            CheckinBonus bonus = card.Bonus[Math.Min(i, card.Bonus.Length - 1)];
             int sprite = bonus.item_id >= ItemManager.MONEY && bonus.item_id <= ItemManager.POINT ? (int)bonus.item_id - 1 : 3;
             items[i].SetInfo(bonus, i < claimed, i == claimed && !data.IsTodayGet, sprites[sprite]);
             if (i == claimed)

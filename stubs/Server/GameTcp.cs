@@ -500,7 +500,8 @@ namespace ServerStandIn
 
         /// <summary>
         /// TCP 1015: credits a game order once it is marked paid (MarkOrderPaid): the pay item's coins
-        /// (plus its first-charge bonus on the account's first delivery) and its card (flag).
+        /// plus its first-charge bonus on the account's first delivery, else its sale bonus (youhui),
+        /// and its card (flag).
         /// </summary>
         void Deliver(Conn c, Account a, string orderid)
         {
@@ -521,7 +522,7 @@ namespace ServerStandIn
                 o["delivered"] = true;
                 JsonNode item = seed["payItems"].AsArray().First(i => L(i["pid"]) == L(o["pid"]));
                 int num = (int)L(o["num"]);
-                a.money += (int)L(item["coin"]) * num + (a.chargeTime == 0 ? (int)L(item["fistCong"]) : 0);
+                a.money += (int)L(item["coin"]) * num + (a.chargeTime == 0 && L(item["fistCong"]) > 0 ? (int)L(item["fistCong"]) : (int)L(item["youhui"]) * num);
                 a.chargeTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
                 JsonArray cards = new JsonArray();
                 for (int i = 0; i < num && L(item["flag"]) > 0; i++) cards.Add(AddCard(a, (int)L(item["flag"]), DateTime.Now).DeepClone());
