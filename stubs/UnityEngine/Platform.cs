@@ -178,7 +178,7 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message.ToString();
             if (logMessageReceived != null) logMessageReceived(text, type);
-            if (type > Level) return;
+            if (type > Level && type != LogType.Exception) return;
             string log = Environment.GetEnvironmentVariable("GAME_LOG");
             if (log != null && log.Contains("/")) File.AppendAllText(log, "[" + type + "] " + text + "\n");
             else Console.Error.WriteLine("[" + type + "] " + text);
