@@ -220,8 +220,9 @@ public class ShopManager : SingletonBehaviour<ShopManager>, IDataManager {
 
 	void onCatchDoll(TcpMessage.RecvBroadcastCatchDoll result) {
 		if (result.result == 0 && shops.ContainsKey(result.no)) {
-			// A catch broadcast flags the machine as maintaining without raising onStatusUpdate.
+			// A catch broadcast marks the machine under repair.
 			shops[result.no].maintain = 1;
+			onStatusUpdate(result.no);
 		}
 	}
 
