@@ -43,6 +43,7 @@ public class AudioManager : SingletonBehaviour<AudioManager>
 
     public void EnterLobby()
     {
+        StopAllCoroutines();
         StartCoroutine(PlayBGM(0));
     }
     /// <summary>

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player's screen and touch screen: prints the active UI under the root
 // canvases as an indented tree and takes a user's commands, one a line:
 //   click PATH | type PATH TEXT | type keyboard TEXT | toggle PATH | select PATH INDEX |
-//   wait SECONDS | tap X Y | rotate | show | quit
+//   wait SECONDS | tap X Y | swipe X Y X2 Y2 | rotate | show | quit
 // PATH is an object's path from its scene root, or any unique end of it.
 using System;
 using System.Collections.Generic;
@@ -140,6 +140,10 @@ namespace UnityEngine
                     case "tap":
                         string[] xy = (w[1] + " " + (w.Length > 2 ? w[2] : "0")).Split(' ');
                         Input.Tap(float.Parse(xy[0]), float.Parse(xy[1]));
+                        break;
+                    case "swipe":
+                        float[] s = Array.ConvertAll((w[1] + " " + w[2]).Split(' '), float.Parse);
+                        Input.Swipe(new Vector2(s[0], s[1]), new Vector2(s[2], s[3]));
                         break;
                     case "rotate": Screen.Rotate(); break;
                     case "show": break;

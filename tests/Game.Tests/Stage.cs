@@ -74,7 +74,8 @@ public static class Stage
     {
         string dir = Folder();
         File.WriteAllText(Path.Combine(dir, "serverlist"), "[{\"enable\": true, \"name\": \"test\", \"host\": \"127.0.0.1\", \"port\": " + tcpPort
-            + ", \"protocol\": \"http\", \"domain\": \"127.0.0.1:" + httpPort + "\", \"method\": \"" + method + "\", \"notifyUrl\": \"about:blank\", \"readUrl\": \"about:blank\"}]");
+            + ", \"protocol\": \"http\", \"domain\": \"127.0.0.1:" + httpPort + "\", \"method\": \"" + method
+            + "\", \"notifyUrl\": \"http://127.0.0.1:" + httpPort + "/notify.php\", \"readUrl\": \"http://127.0.0.1:" + httpPort + "/readpush.php\"}]");
         Application.streamingAssetsPath = dir;
     }
 
