@@ -183,8 +183,11 @@ namespace ServerStandIn
                 listener.Stop();
                 foreach (Conn c in conns.ToList()) c.client.Close();
             }
+            // Disposing also lets go of the hosts' configuration file watchers (inotify instances).
             http.StopAsync().Wait();
+            http.DisposeAsync().AsTask().Wait();
             sdk.StopAsync().Wait();
+            sdk.DisposeAsync().AsTask().Wait();
         }
 
         static WebApplication Host(int port, X509Certificate2 cert, RequestDelegate handler)
