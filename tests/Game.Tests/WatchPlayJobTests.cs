@@ -128,7 +128,7 @@ public class WatchPlayJobTests
             Assert.Equal(new string[] { "1005 1 ButtonNumtri", "1005 1 ButtonDev", "1005 1 Up", "1006 1 Up", "1007 1" }, game.Server.ClawCommands());
             game.Click("win/share");
             game.Click("U_InviteDialog/shareMsg");
-            Assert.Contains("image msg 抓乐么", UnityPluginsJava.Shares);
+            Assert.Contains("image msg 邀请好友", UnityPluginsJava.Shares);
 
             game.Click("win/again");
             Assert.True(Until(() => Player.Find("controlPanel/catch").GetComponent<Button>().interactable));
