@@ -43,14 +43,15 @@ public class ExchangeDialog : FadeDialog
 			// Closes only on success; on failure the dialog stays open and shows the error line.
 			base.OnConfirm ();
 			Dictionary<long, int> bonus = new Dictionary<long, int>();
-			// Only a gain is shown.
-			if (result.money > AccountManager.getInstance().Money)
+			// Here a zero or negative total means not included, unlike check-in, which uses the
+			// sign.
+			if (result.money > 0)
 			{
 				int money = result.money - AccountManager.getInstance().Money;
 				AccountManager.getInstance().UpdateMoney(result.money);
 				bonus.Add(ItemManager.MONEY, money);
 			}
-			if (result.free > AccountManager.getInstance().Ticket)
+			if (result.free > 0)
 			{
 				int free = result.free - AccountManager.getInstance().Ticket;
 				AccountManager.getInstance().UpdateFreeTime(result.free);

@@ -625,7 +625,9 @@ namespace ServerStandIn
             JsonObject doll = L(gift["itemid"]) > 3 ? Grant(a, L(gift["itemid"]), 1) : null;
             Send(c, 1030, new JsonObject
             {
-                ["money"] = a.money, ["free"] = a.free, ["itemid"] = doll == null ? 0 : L(gift["itemid"]), ["dollid"] = doll == null ? 0 : L(doll["NO"])
+                // A total the code does not change is left out (0), as the client reads it.
+                ["money"] = L(gift["money"]) > 0 ? a.money : 0, ["free"] = L(gift["free"]) > 0 ? a.free : 0,
+                ["itemid"] = doll == null ? 0 : L(gift["itemid"]), ["dollid"] = doll == null ? 0 : L(doll["NO"])
             });
         }
 
