@@ -149,13 +149,12 @@ namespace UnityEngine
             return list;
         }
 
-        /// <summary>Fields a prefab file sets (null included), which auto-wiring leaves alone.</summary>
-        static readonly HashSet<string> explicitFields = new HashSet<string>();
-
-        static string Key(object target, string field)
-        {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(target) + ":" + field;
-        }
+        /// <summary>
+        /// Fields a prefab file sets (null included), which auto-wiring leaves alone; kept per
+        /// component, so a nested prefab loaded midway does not disturb its parent's.
+        /// </summary>
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> explicitFields =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
 
         static FieldInfo FindField(Type type, string name)
         {
@@ -189,7 +188,6 @@ namespace UnityEngine
             Fill(doc.RootElement, root, root, fill);
             foreach (Action a in fill) a();
             Wire(root, new List<Type>());
-            explicitFields.Clear();
             return root;
         }
 
@@ -272,7 +270,7 @@ namespace UnityEngine
                 FieldInfo f = properties ? null : FindField(type, p.Name);
                 if (f != null)
                 {
-                    explicitFields.Add(Key(target, f.Name));
+                    explicitFields.GetOrCreateValue(target).Add(f.Name);
                     if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType))
                     {
                         UnityEventBase ev = (UnityEventBase)f.GetValue(target);
@@ -407,7 +405,8 @@ namespace UnityEngine
                 foreach (FieldInfo f in SerializedFields(c.GetType()))
                 {
                     Type ft = f.FieldType;
-                    if (f.GetValue(c) as Object != null || explicitFields.Contains(Key(c, f.Name))) continue;
+                    HashSet<string> set;
+                    if (f.GetValue(c) as Object != null || (explicitFields.TryGetValue(c, out set) && set.Contains(f.Name))) continue;
                     // Of the engine's own UI fields only the parts a script reaches are made.
                     if (f.DeclaringType.Assembly == typeof(Prefab).Assembly && Array.IndexOf(EngineParts, f.Name) < 0) continue;
                     if (ft == typeof(Sprite) || ft == typeof(Texture2D) || ft == typeof(AudioClip))
