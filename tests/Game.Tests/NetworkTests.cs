@@ -28,8 +28,8 @@ public class NetworkTests
         return b;
     }
 
-    [Fact]
-    public void QueuedRequestsReachTheServerAsFramesAndRepliesAreDispatchedWholeAndInOrder()
+    /// <summary>A loopback listener as the current server, with NetworkManager connected to it.</summary>
+    static TcpListener Connected()
     {
         Stage.Fresh();
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -38,6 +38,13 @@ public class NetworkTests
         bool ready = false;
         NetworkManager.getInstance().Connect(ok => ready = ok);
         Assert.True(Engine.RunUntil(() => ready));
+        return listener;
+    }
+
+    [Fact]
+    public void QueuedRequestsReachTheServerAsFramesAndRepliesAreDispatchedWholeAndInOrder()
+    {
+        TcpListener listener = Connected();
         NetworkStream server = listener.AcceptTcpClient().GetStream();
 
         TcpRequest.getInstance().Send(new TcpMessage.AccumulateExchangeRequest { id = "7" });
@@ -76,13 +83,7 @@ public class NetworkTests
     [Fact]
     public void ADroppedConnectionIsReportedAsASocketError()
     {
-        Stage.Fresh();
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Stage.Servers(((IPEndPoint)listener.LocalEndpoint).Port, 1, "GET");
-        bool ready = false;
-        NetworkManager.getInstance().Connect(ok => ready = ok);
-        Assert.True(Engine.RunUntil(() => ready));
+        TcpListener listener = Connected();
         int errors = 0;
         Action<TcpMessage.RaiseSocketError> heard = r => errors++;
         ResponsePack<TcpMessage.RaiseSocketError>.callBack += heard;
