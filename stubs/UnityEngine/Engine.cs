@@ -189,11 +189,11 @@ namespace UnityEngine
             go.destroyed = true;
         }
 
-        static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal static MethodInfo FindMethod(Type type, string name, int maxParams)
         {
-            string key = type.FullName + ":" + name + ":" + maxParams;
+            (Type, string, int) key = (type, name, maxParams);
             MethodInfo found;
             if (methodCache.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
