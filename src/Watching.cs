@@ -51,6 +51,8 @@ public class Watching : UIView
 		ResponsePack<TcpMessage.RecvOrderDevice>.callBack += OnOrderDevice;
 		ResponsePack<TcpMessage.RecvBroadcastDeviceStatus>.callBack += OnDeviceStatus;
 		ResponsePack<TcpMessage.RecvBroadcastDeviceMaintain>.callBack += OnRecvMaintain;
+		SingletonBehaviour<ShopManager>.getInstance().onWaitUpdate += OnWaitUpdate;
+		SingletonBehaviour<ShopManager>.getInstance().onWatchUpdate += OnWatchUpdate;
 
 		base.onCreate();
 
@@ -136,6 +138,8 @@ public class Watching : UIView
 		ResponsePack<TcpMessage.RecvOrderDevice>.callBack -= OnOrderDevice;
 		ResponsePack<TcpMessage.RecvBroadcastDeviceStatus>.callBack -= OnDeviceStatus;
 		ResponsePack<TcpMessage.RecvBroadcastDeviceMaintain>.callBack -= OnRecvMaintain;
+		SingletonBehaviour<ShopManager>.getInstance().onWaitUpdate -= OnWaitUpdate;
+		SingletonBehaviour<ShopManager>.getInstance().onWatchUpdate -= OnWatchUpdate;
         base.onDestroy();
 
         // play中に閉じられた場合
@@ -228,6 +232,18 @@ public class Watching : UIView
 		if (result.result == 0 && result.no == SingletonBehaviour<GameManager>.getInstance().CurrentGame) {
 			maintain.gameObject.SetActive (result.is_maintaining == 1);
 		}
+	}
+
+	private void OnWaitUpdate()
+	{
+		var shopInfo = SingletonBehaviour<ShopManager>.getInstance()[SingletonBehaviour<GameManager>.getInstance().CurrentGame];
+		queue.text = string.Format("{0}人", shopInfo.wait);
+	}
+
+	private void OnWatchUpdate()
+	{
+		var shopInfo = SingletonBehaviour<ShopManager>.getInstance()[SingletonBehaviour<GameManager>.getInstance().CurrentGame];
+		watch.text = string.Format("{0}人", shopInfo.watch);
 	}
 
 	private void OnRecvUseGameDevice(TcpMessage.RecvUseGameDevice result)

@@ -33,6 +33,7 @@ namespace ServerStandIn
         public int resultDelayMs = 800;
         public int reserveSeconds = 10;
         public int winEvery = 3;
+        public int restockSeconds = 15;
         public int codeIntervalSeconds = 60;
 
         /// <summary>
@@ -222,6 +223,7 @@ namespace ServerStandIn
         void LoadSeed()
         {
             foreach (JsonNode m in seed["machines"].AsArray()) machines.Add(L(m["index"]), new Machine { no = L(m["index"]), model = L(m["modelid"]), fee = (int)L(m["fee"]), flag = (int)L(m["flag"]) });
+            List<Tuple<Account, JsonNode>> seeded = new List<Tuple<Account, JsonNode>>();
             foreach (JsonNode n in seed["accounts"].AsArray())
             {
                 Account a = NewAccount(L(n["guestno"]), (string)n["nickname"]);
@@ -233,7 +235,7 @@ namespace ServerStandIn
                 foreach (JsonNode x in List(n["addresses"])) AddAddress(a, x["name"], x["phone"], x["address"], x["zipcode"]);
                 foreach (JsonNode x in List(n["cards"])) AddCard(a, (int)L(x["cardid"]), Ago(x["days"]));
                 foreach (JsonNode x in List(n["spends"])) a.spends.Add(new KeyValuePair<DateTime, int>(Ago(x["days"]), (int)L(x["coins"])));
-                foreach (JsonNode x in List(n["catches"])) AddCatch(a, machines[L(x["machine"])], Ago(x["days"]));
+                foreach (JsonNode x in List(n["catches"])) seeded.Add(Tuple.Create(a, x));
                 if (n["mobilephone"] != null)
                 {
                     SdkUser u = new SdkUser { userid = sdkUsers.Count + 1, mobilephone = L(n["mobilephone"]), password = (string)n["password"], guestno = a.guestno };
@@ -242,6 +244,8 @@ namespace ServerStandIn
                     a.phone = u.mobilephone.ToString();
                 }
             }
+            // Numbered oldest first, so that a later catch has the higher no, as new wins do.
+            foreach (Tuple<Account, JsonNode> x in seeded.OrderBy(k => Ago(k.Item2["days"]))) AddCatch(x.Item1, machines[L(x.Item2["machine"])], Ago(x.Item2["days"]));
         }
 
         // ---- helpers shared by the three servers ----
@@ -376,6 +380,9 @@ namespace ServerStandIn
         }
 
         // ---- knobs for tests ----
+
+        /// <summary>The settings, for a test to change before Start.</summary>
+        public ServerSettings Settings { get { return settings; } }
 
         public Account GetAccount(long guestno)
         {

@@ -39,6 +39,8 @@ namespace ServerStandIn
             public object hold;
             public Round round;
             public int plays;
+            /// <summary>Plays in a row by its holder, as Playing counts them; a release ends the row.</summary>
+            public int streak;
             public int busySent;
             public List<long> queue = new List<long>();
             public HashSet<Conn> watchers = new HashSet<Conn>();
@@ -348,18 +350,19 @@ namespace ServerStandIn
             string error = m.flag == 1 ? "SERVER_MAINTAINING" : m.flag == 2 ? "OUTOFSTOCK"
                 : (m.holder != 0 && m.holder != a.guestno) || (m.holder == 0 && m.queue.Count > 0 && m.queue[0] != a.guestno) ? "IN_PLAY"
                 : m.round != null ? "IN_PROGRESS"
-                : a.free <= 0 && a.money < m.fee ? "BALANCECRORR" : null;
+                : a.free <= 0 && a.money < Fee(m.fee, m.streak) ? "BALANCECRORR" : null;
             if (error != null)
             {
                 Send(c, 1004, Result(error));
                 return;
             }
+            int fee = Fee(m.fee, m.streak++);
             if (a.free > 0) a.free--;
             else
             {
-                a.money -= m.fee;
-                a.points += m.fee;
-                a.spends.Add(new KeyValuePair<DateTime, int>(DateTime.Now, m.fee));
+                a.money -= fee;
+                a.points += fee;
+                a.spends.Add(new KeyValuePair<DateTime, int>(DateTime.Now, fee));
             }
             m.queue.Remove(a.guestno);
             m.holder = a.guestno;
@@ -372,6 +375,18 @@ namespace ServerStandIn
             });
             Send(c, 1004, new JsonObject { ["free"] = a.free, ["money"] = a.money, ["jifen"] = a.points });
             Changed(m);
+        }
+
+        /// <summary>
+        /// The fee after row plays in a row, by the drawBonus rows as the lose panel announces them
+        /// (DrawBonusManager.NextSale): the first row numbered row or more, past the last the last;
+        /// its rate once row has reached its number, else the full fee.
+        /// </summary>
+        int Fee(int fee, int row)
+        {
+            List<JsonNode> rates = List(seed["drawBonus"]).OrderBy(r => L(r["no"])).ToList();
+            JsonNode rate = rates.FirstOrDefault(r => L(r["no"]) >= row) ?? rates.LastOrDefault();
+            return rate != null && row >= L(rate["no"]) ? (int)Math.Round(fee * (double)rate["rate"]) : fee;
         }
 
         /// <summary>
@@ -394,8 +409,9 @@ namespace ServerStandIn
         }
 
         /// <summary>
-        /// A win sends 1017 to the player and 1018 to everyone; a loss or time-out sends 1009. The next
-        /// booked player gets the machine, else the player keeps it for reserveSeconds.
+        /// A win sends 1017 to the player and 1018 to everyone and puts the machine under repair until
+        /// restockSeconds later (1038); a loss or time-out sends 1009. The next booked player gets the
+        /// machine, else the player keeps it for reserveSeconds.
         /// </summary>
         void EndRound(Machine m, bool win)
         {
@@ -407,6 +423,8 @@ namespace ServerStandIn
                 JsonObject doll = a.cart.Last();
                 Send(ConnOf(a.guestno), 1017, new JsonObject { ["id"] = L(doll["NO"]), ["model"] = m.model, ["date"] = (string)doll["TIME"] });
                 ToAll(1018, new JsonObject { ["model"] = m.model, ["no"] = m.no, ["nickname"] = a.nickname });
+                m.flag = 1;
+                Later(settings.restockSeconds * 1000, () => SetMaintain(m.no, false));
             }
             else Send(ConnOf(a.guestno), 1009, new JsonObject());
             if (m.queue.Count > 0) Release(m);
@@ -426,6 +444,7 @@ namespace ServerStandIn
         void Release(Machine m)
         {
             m.holder = 0;
+            m.streak = 0;
             m.round = null;
             m.hold = null;
             Advance(m);

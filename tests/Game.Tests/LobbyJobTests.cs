@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using ServerStandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -83,6 +84,29 @@ public class LobbyJobTests
             Assert.Equal("[button off]", Player.Show().Split("refresh ")[1].Split('\n')[0]);
             Engine.Run(10f);
             Assert.True(Player.Find("Buttons/refresh").GetComponent<Button>().interactable);
+        }
+    }
+
+    [Fact]
+    public void AWonMachineIsUnderRepairInTheLobbyUntilTheServerRestocksIt()
+    {
+        using (Game game = new Game(server => server.Settings.restockSeconds = 3))
+        {
+            game.LogOn();
+            WatchPlayJobTests.Enter(game, 1);
+            WatchPlayJobTests.StartPlaying(game);
+            game.Server.NextCatch = GameServer.Catch.Win;
+            game.Click("controlPanel/catch");
+            game.Click("win/again");
+            Assert.Equal(ErrorMessage.GetContext(-13), game.Text("U_MessageDialog/content"));
+            game.Click("U_MessageDialog/confirm");
+            Assert.True(game.Wait("U_Shop") && Engine.RunUntil(() => Badge(1, "repair")));
+            foreach (UIShopItem tile in Player.Find("List/Content").GetComponentsInChildren<UIShopItem>())
+                if (tile.ID == 1) Player.Click(tile.gameObject);
+            Assert.Null(Player.Find("U_LoadingDialog"));
+
+            Assert.True(Engine.RunUntil(() => !Badge(1, "repair")));
+            WatchPlayJobTests.Enter(game, 1);
         }
     }
 

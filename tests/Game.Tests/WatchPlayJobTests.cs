@@ -36,11 +36,18 @@ public class WatchPlayJobTests
         return Player.Find(view + "/play").GetComponent<MultiStatusImage>().State;
     }
 
-    static void StartPlaying(Game game)
+    /// <summary>The catch button is shown and can be pressed: a round is under way.</summary>
+    static bool CatchReady()
+    {
+        GameObject button = Player.Find("controlPanel/catch");
+        return button != null && button.GetComponent<Button>().interactable;
+    }
+
+    internal static void StartPlaying(Game game)
     {
         game.Click("U_Watching/play");
         Assert.True(Shown("U_Playing"), Player.Show());
-        Assert.True(Until(() => Player.Find("controlPanel/catch").GetComponent<Button>().interactable));
+        Assert.True(Until(CatchReady));
     }
 
     [Fact]
@@ -56,7 +63,9 @@ public class WatchPlayJobTests
             Assert.Null(Player.Find("video/loading"));
             UICatchItem[] rows = Player.Find("U_Watching/content").GetComponentsInChildren<UICatchItem>();
             Assert.Equal(3, rows.Length);
-            Assert.StartsWith("娃娃达人\n", game.Text("U_CatchLine/label"));
+            Assert.StartsWith("娃娃达人\n", game.Text("U_CatchLine/label[1]"));
+            Assert.StartsWith("夜猫子\n", game.Text("U_CatchLine/label[3]"));
+            Assert.Equal("1人", game.Text("U_Watching/watch"));
 
             game.Click("video/button");
             Assert.NotNull(Player.Find("video/loading"));
@@ -95,6 +104,7 @@ public class WatchPlayJobTests
             game.Click("U_Watching/play");
             Assert.True(Until(() => State("U_Watching") == MultiStatusImage.Status.RESERVATION));
             Assert.False(Player.Find("U_Watching/play").GetComponent<Button>().interactable);
+            Assert.True(Until(() => game.Text("U_Watching/queue") == "1人"));
 
             game.Server.Occupy(1, 10002, false);
             Assert.True(Shown("U_Playing"), Player.Show());
@@ -115,29 +125,59 @@ public class WatchPlayJobTests
             Assert.Equal(0, AccountManager.getInstance().Ticket);
             Assert.False(Player.Find("controlPanel/catch").GetComponent<Button>().interactable);
             Assert.NotNull(Player.Find("startBar"));
-            Assert.True(Until(() => Player.Find("controlPanel/catch").GetComponent<Button>().interactable));
+            Assert.True(Until(CatchReady));
             Assert.Null(Player.Find("startBar"));
             Engine.Run(5f);
             Assert.Matches("^2[56]s$", game.Text("clock/time"));
 
-            game.Server.NextCatch = GameServer.Catch.Win;
+            game.Server.NextCatch = GameServer.Catch.Lose;
             game.Click("controlPanel/up");
+            game.Click("controlPanel/catch");
+            Assert.True(Shown("U_Playing/lose"));
+            Assert.Equal("再玩2局9.0折优惠", game.Text("lose/saleGroup/sale"));
+            Assert.Equal(new string[] { "1005 1 ButtonNumtri", "1005 1 ButtonDev", "1005 1 Up", "1006 1 Up", "1007 1" }, game.Server.ClawCommands());
+
+            game.Click("lose/again");
+            Assert.True(Until(CatchReady));
+            Assert.Equal(480, AccountManager.getInstance().Money);
+            game.Server.NextCatch = GameServer.Catch.Win;
             game.Click("controlPanel/catch");
             Assert.True(Shown("U_Playing/win"));
             Assert.Equal("小熊玩偶", game.Text("win/itemName"));
-            Assert.Equal(new string[] { "1005 1 ButtonNumtri", "1005 1 ButtonDev", "1005 1 Up", "1006 1 Up", "1007 1" }, game.Server.ClawCommands());
             game.Click("win/share");
             game.Click("U_InviteDialog/shareMsg");
             Assert.Contains("image msg 邀请好友", UnityPluginsJava.Shares);
+        }
+    }
 
-            game.Click("win/again");
-            Assert.True(Until(() => Player.Find("controlPanel/catch").GetComponent<Button>().interactable));
-            Assert.Equal(480, AccountManager.getInstance().Money);
+    [Fact]
+    public void TheFourthPlayInARowIsChargedTheDiscountTheLosePanelAnnounced()
+    {
+        using (Game game = new Game())
+        {
+            game.Server.GetAccount(10001).free = 0;
+            game.LogOn();
+            Enter(game, 1);
+            StartPlaying(game);
+            for (int i = 0; i < 3; i++)
+            {
+                if (i > 0)
+                {
+                    game.Click("lose/again");
+                    Assert.True(Until(CatchReady));
+                }
+                game.Server.NextCatch = GameServer.Catch.Lose;
+                game.Click("controlPanel/catch");
+                Assert.True(Shown("U_Playing/lose"));
+            }
+            Assert.Equal("下一局9.0折优惠", game.Text("lose/saleGroup/sale"));
+            Assert.Equal(440, AccountManager.getInstance().Money);
+
+            game.Click("lose/again");
+            Assert.True(Until(CatchReady));
+            Assert.Equal(422, AccountManager.getInstance().Money);
             game.Server.NextCatch = GameServer.Catch.Lose;
             game.Click("controlPanel/catch");
-            Assert.True(Shown("U_Playing/lose"));
-            Assert.Equal("再玩1局9.0折优惠", game.Text("lose/saleGroup/sale"));
-
             game.Click("lose/watch");
             Assert.True(game.Wait("U_Watching"));
             Assert.Equal(1, GameManager.getInstance().CurrentGame);
