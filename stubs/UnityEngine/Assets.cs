@@ -225,9 +225,16 @@ namespace UnityEngine
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum WrapMode { Once = 1, Loop = 2, Default = 0 }
 
+    /// <summary>
+    /// A clip. What it does is stated in its plainest form: when played it shows (active) or hides
+    /// the object at path below its Animation's ("" is that object itself); a clip with no path,
+    /// as code makes one, changes nothing.
+    /// </summary>
     public class AnimationClip : Object
     {
         public float length = 1f;
+        public string path;
+        public bool active;
     }
 
     public class AnimationState
@@ -238,12 +245,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Records which clip plays; nothing moves. A clip lasts `length` seconds; `endMessage`, when
-    /// set, is the clip's end event, sent to the object when it ends.
+    /// Records which clip plays; nothing moves, but a clip that shows or hides an object does so
+    /// when it plays. A clip lasts `length` seconds; `endMessage`, when set, is the clip's end
+    /// event, sent to the object when it ends. A prefab lists its clips in `animations`.
     /// </summary>
     public class Animation : Behaviour
     {
         public AnimationClip clip;
+        [SerializeField] private AnimationClip[] m_Animations = new AnimationClip[0];
         public bool playAutomatically = true;
         public WrapMode wrapMode;
         public float length = 1f;
@@ -256,7 +265,8 @@ namespace UnityEngine
         {
             AnimationClip c;
             if (clips.TryGetValue(name, out c)) return c;
-            return clip != null && clip.name == name ? clip : null;
+            if (clip != null && clip.name == name) return clip;
+            return Array.Find(m_Animations, a => a != null && a.name == name);
         }
 
         public void AddClip(AnimationClip c, string name) { clips[name] = c; }
@@ -268,6 +278,9 @@ namespace UnityEngine
         {
             Playing = name;
             endsAt = Time.time + length;
+            AnimationClip c = GetClip(name);
+            Transform target = c == null || c.path == null ? null : c.path.Length == 0 ? transform : transform.Find(c.path);
+            if (target != null) target.gameObject.SetActive(c.active);
             return true;
         }
 

@@ -106,6 +106,51 @@ namespace UnityEngine
             foreach (IDragHandler h in go.GetComponents<IDragHandler>()) if (Live(h)) h.OnDrag(data);
         }
 
+        /// <summary>
+        /// A one-finger swipe: its touches go to Input, and it drags what it starts on as the event
+        /// system does: the first object up from the one hit that takes drags (the ScrollRect that
+        /// holds a tile, say) gets begin drag, a drag by the swipe's delta and end drag. The finger
+        /// rests before it lifts, so nothing is flung on.
+        /// </summary>
+        public static void Swipe(Vector2 from, Vector2 to)
+        {
+            Input.Swipe(from, to);
+            GameObject go = Hit(from);
+            while (go != null && go.GetComponents<IDragHandler>().Length == 0) go = go.transform.parent == null ? null : go.transform.parent.gameObject;
+            if (go == null) return;
+            PointerEventData data = new PointerEventData();
+            data.position = data.pressPosition = from;
+            foreach (IBeginDragHandler h in go.GetComponents<IBeginDragHandler>()) if (Live(h)) h.OnBeginDrag(data);
+            data.position = to;
+            data.delta = to - from;
+            foreach (IDragHandler h in go.GetComponents<IDragHandler>()) if (Live(h)) h.OnDrag(data);
+            data.delta = Vector2.zero;
+            foreach (IDragHandler h in go.GetComponents<IDragHandler>()) if (Live(h)) h.OnDrag(data);
+            foreach (IEndDragHandler h in go.GetComponents<IEndDragHandler>()) if (Live(h)) h.OnEndDrag(data);
+        }
+
+        /// <summary>
+        /// The topmost active object under the root canvases at a screen point that a pointer hits:
+        /// one that draws (a Graphic that is a raycast target) or takes pointer events.
+        /// </summary>
+        static GameObject Hit(Vector2 point)
+        {
+            GameObject hit = null;
+            Vector3[] c = new Vector3[4];
+            foreach (GameObject root in Engine.Roots())
+            {
+                if (!root.activeInHierarchy || root.GetComponent<Canvas>() == null) continue;
+                foreach (Transform t in root.GetComponentsInChildren<Transform>(false))
+                {
+                    ((RectTransform)t).GetWorldCorners(c);
+                    if (point.x < Mathf.Min(c[0].x, c[2].x) || point.x > Mathf.Max(c[0].x, c[2].x) || point.y < Mathf.Min(c[0].y, c[2].y) || point.y > Mathf.Max(c[0].y, c[2].y)) continue;
+                    foreach (Component x in t.gameObject.components)
+                        if (Live(x) && (x is IEventSystemHandler || (x is Graphic && ((Graphic)x).raycastTarget))) hit = t.gameObject;
+                }
+            }
+            return hit;
+        }
+
         public static void Select(string path, int index)
         {
             Dropdown d = Need(path).GetComponent<Dropdown>();
@@ -171,7 +216,7 @@ namespace UnityEngine
                         break;
                     case "swipe":
                         float[] s = Array.ConvertAll((w[1] + " " + w[2]).Split(' '), float.Parse);
-                        Input.Swipe(new Vector2(s[0], s[1]), new Vector2(s[2], s[3]));
+                        Swipe(new Vector2(s[0], s[1]), new Vector2(s[2], s[3]));
                         break;
                     case "rotate": Screen.Rotate(); break;
                     case "show": break;

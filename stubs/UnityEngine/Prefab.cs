@@ -62,8 +62,8 @@ namespace UnityEngine
     /// <summary>
     /// A prefab file is a JSON object for its root GameObject:
     /// {"name", "active", "rect", "components": [{"type", "enabled", "fields"}], "children": [...]}.
-    /// Field values: numbers, strings, booleans, arrays, objects for serializable classes,
-    /// "#path" for an object or component inside the prefab ("#" is the root), "@Res/Path" for
+    /// Field values: numbers, strings, booleans, arrays, objects for serializable classes and
+    /// for an Animation's clips ({"name", "path", "active"}: see AnimationClip), "#path" for an object or component inside the prefab ("#" is the root), "@Res/Path" for
     /// another prefab, and for UnityEvents a list of {"target": "#path", "method", "arg"}.
     /// A serialized Component or GameObject field left unset gets a new child named after the
     /// field holding a component of the field's type (auto-wiring).
@@ -385,8 +385,10 @@ namespace UnityEngine
                 foreach (JsonProperty p in e.EnumerateObject())
                 {
                     FieldInfo f = t.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                    if (f == null) throw new ArgumentException("Prefab: " + t.Name + " has no field " + p.Name);
-                    f.SetValue(o, Convert(p.Value, f.FieldType, root));
+                    PropertyInfo prop = f == null ? t.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public) : null;
+                    if (f == null && prop == null) throw new ArgumentException("Prefab: " + t.Name + " has no field " + p.Name);
+                    if (f != null) f.SetValue(o, Convert(p.Value, f.FieldType, root));
+                    else prop.SetValue(o, Convert(p.Value, prop.PropertyType, root));
                 }
                 return o;
             }

@@ -33,12 +33,6 @@ public class AccountJobTests
         game.Type("regist/passwd", "abc123");
     }
 
-    static void OpenInfo(Game game, string button)
-    {
-        game.Click("U_Shop/Buttons/info");
-        game.Click("U_Shop/Info/" + button);
-    }
-
     [Fact]
     public void RegisterWithAVerificationCodeSignsANewPhoneAccountIn()
     {
@@ -139,7 +133,7 @@ public class AccountJobTests
         {
             Assert.True(game.Wait("U_Shop", 30f), Player.Show());
             long guest = AccountManager.getInstance().AccountID;
-            OpenInfo(game, "login");
+            game.InfoMenu("login");
             game.Click("entry/wechatEntry");
             Assert.True(Engine.RunUntil(() => AccountManager.getInstance().isPlatformAccount), Player.Show());
             Assert.Equal(guest, AccountManager.getInstance().AccountID);
@@ -168,7 +162,7 @@ public class AccountJobTests
             Assert.True(game.Wait("U_Shop", 30f), Player.Show());
             long guest = AccountManager.getInstance().AccountID;
             string name = AccountManager.getInstance().NickName;
-            OpenInfo(game, "login");
+            game.InfoMenu("login");
             OpenRegist(game);
             FillRegist(game, "13900000002");
             game.Click("regist/regist");
@@ -226,7 +220,7 @@ public class AccountJobTests
         using (Game game = new Game())
         {
             game.LogOn();
-            OpenInfo(game, "editBtn");
+            game.InfoMenu("editBtn");
             game.Type("U_EditDialog/edit", "阿明");
             game.Click("U_EditDialog/confirm");
             Assert.True(Engine.RunUntil(() => AccountManager.getInstance().NickName == "阿明"));
@@ -235,7 +229,7 @@ public class AccountJobTests
         using (Game game = new Game(null, false, Guest))
         {
             Assert.True(game.Wait("U_Shop", 30f), Player.Show());
-            OpenInfo(game, "editBtn");
+            game.InfoMenu("editBtn");
             Assert.Equal("当前为游客账号，无法修改昵称，请前往绑定帐号。", game.Text("U_MessageDialog/content"));
             Assert.Null(Player.Find("U_EditDialog"));
         }
@@ -247,7 +241,7 @@ public class AccountJobTests
         using (Game game = new Game())
         {
             game.LogOn();
-            OpenInfo(game, "logout");
+            game.InfoMenu("logout");
             Assert.True(game.Wait("entry/norvelinEntry"), Player.Show());
             Assert.Null(Player.Find("U_Shop"));
             Assert.Equal(0, AccountManager.getInstance().AccountID);

@@ -50,7 +50,7 @@ public class CardJobTests
         using (Game game = new Game())
         {
             game.LogOn();
-            game.Click("U_Shop/Info/myCard");
+            game.InfoMenu("myCard");
             Assert.Equal(2, Player.Find("U_MyCardDialog/content").GetComponentsInChildren<UIMyCardItem>().Length);
             UIMyCardItem week = PrizeJobTests.Row<UIMyCardItem>("周卡：立得180金币，7天每天领40金币");
             Assert.Equal("剩余5天", week.transform.Find("tips").GetComponent<Text>().text);

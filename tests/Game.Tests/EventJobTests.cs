@@ -207,7 +207,7 @@ public class EventJobTests
         using (Game game = Lobby())
         {
             game.Click("U_CheckinDialog/close");
-            game.Click("Info/ranking");
+            game.InfoMenu("ranking");
             Assert.Equal(new string[] { "夜猫子 800", "抓娃娃小能手 600", "娃娃达人 420", "幸运星 150" }, Rows());
             Assert.Equal("3", game.Text("U_Rank/rank"));
             Assert.Equal("娃娃达人", game.Text("U_Rank/nickname"));
@@ -225,12 +225,12 @@ public class EventJobTests
             game.Click("U_Rank/back");
             Engine.Run(1f);
             Assert.Null(Player.Find("U_Rank"));
-            Assert.True(Player.Find("U_Shop/Info").GetComponent<UIInfo>().Visible);
-            game.Click("Info/ranking");
+            Assert.NotNull(Player.Find("U_Shop/Info"));
+            game.InfoMenu("ranking");
             game.Click("U_Rank/close");
             Engine.Run(1f);
             Assert.Null(Player.Find("U_Rank"));
-            Assert.False(Player.Find("U_Shop/Info").GetComponent<UIInfo>().Visible);
+            Assert.Null(Player.Find("U_Shop/Info"));
         }
     }
 }

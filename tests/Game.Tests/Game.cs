@@ -56,6 +56,13 @@ public sealed class Game : IDisposable
         return Player.Find(path).GetComponent<Text>().text;
     }
 
+    /// <summary>Opens the lobby's info menu, unless it is open, and clicks one of its buttons.</summary>
+    public void InfoMenu(string button)
+    {
+        if (Player.Find("U_Shop/Info") == null) Click("U_Shop/Buttons/info");
+        Click("U_Shop/Info/" + button);
+    }
+
     /// <summary>Logs on with the seeded phone account and waits for the lobby.</summary>
     public void LogOn()
     {

@@ -111,6 +111,23 @@ public class LobbyJobTests
     }
 
     [Fact]
+    public void ASwipeOnTheListScrollsItAndItsTopRowMovesToTheEnd()
+    {
+        using (Game game = new Game())
+        {
+            game.LogOn();
+            Engine.Run(0.5f);
+            Transform content = Player.Find("List/Content").transform;
+            Assert.Equal("tile1", content.GetChild(0).name);
+            Assert.Equal(string.Empty, Player.Execute("swipe 540 400 540 1000"));
+            Engine.Run(0.1f);
+            Assert.Equal("tile3", content.GetChild(0).name);
+            Assert.Equal("tile1", content.GetChild(content.childCount - 2).name);
+            Assert.Equal(20f, ((RectTransform)content).anchoredPosition.y);
+        }
+    }
+
+    [Fact]
     public void ABannerOpensWhatItsStatusSays()
     {
         using (Game game = new Game())
@@ -164,19 +181,19 @@ public class LobbyJobTests
         using (Game game = new Game())
         {
             game.LogOn();
-            game.Click("Info/help");
+            game.InfoMenu("help");
             Assert.True(game.Wait("U_Help"));
             Assert.Null(Player.Find("U_Help/invite"));
             game.Click("U_Help/close");
-            game.Click("Info/contact");
+            game.InfoMenu("contact");
             Assert.Contains("客服", game.Text("U_ContactUs/text"));
             game.Click("U_ContactUs/close");
-            game.Click("Info/forecast");
+            game.InfoMenu("forecast");
             Assert.Equal("周末上新：鲨鱼公仔与创意台灯", game.Text("U_ForecastDialog/content"));
             game.Click("U_ForecastDialog/close");
             Engine.Run(0.5f);
             Assert.Null(Player.Find("U_ForecastDialog"));
-            game.Click("Info/invite");
+            game.InfoMenu("invite");
             game.Click("U_Help/invite");
             Assert.Equal("http://www.clawgame.example/invite.html?zlmId=10001", ClipboardJava.Text);
             Assert.Equal("邀请地址已经复制到剪贴板。", game.Text("U_MessageDialog/content"));
@@ -192,7 +209,7 @@ public class LobbyJobTests
         using (Game game = new Game())
         {
             game.LogOn();
-            game.Click("Info/feedback");
+            game.InfoMenu("feedback");
             game.Click("U_FeedbackDialog/confirm");
             Assert.Equal("请输入您的意见或建议。", game.Text("U_FeedbackDialog/errorMsg"));
             game.Type("U_FeedbackDialog/edit", "希望多上新娃娃");

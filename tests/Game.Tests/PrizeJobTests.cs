@@ -112,7 +112,7 @@ public class PrizeJobTests
         using (Game game = new Game())
         {
             game.LogOn();
-            game.Click("U_Shop/Info/accumulate");
+            game.InfoMenu("accumulate");
             Assert.True(Engine.RunUntil(() => UIRoot.Root.GetComponentsInChildren<UIAccuItem>().Length == 4));
             Assert.True(Row<UIAccuItem>("所需积分：1000").transform.Find("soldout").gameObject.activeSelf);
             game.Click("U_Accumulate/help");
@@ -143,7 +143,7 @@ public class PrizeJobTests
         using (Game game = new Game())
         {
             game.LogOn();
-            game.Click("U_Shop/Info/exchange");
+            game.InfoMenu("exchange");
             Assert.Null(Player.Find("U_ExchangeDialog/errorMsg"));
             game.Click("U_ExchangeDialog/confirm");
             Assert.True(game.Wait("U_ExchangeDialog/errorMsg"));
@@ -160,7 +160,7 @@ public class PrizeJobTests
             Assert.Contains(CartManager.getInstance().GetItems(CartManager.ASCEND), d => d.ID == 107);
             game.Click("U_BonusDialog/confirm");
             Engine.Run(0.5f);
-            game.Click("U_Shop/Info/exchange");
+            game.InfoMenu("exchange");
             game.Type("U_ExchangeDialog/edit", "COIN100");
             game.Click("U_ExchangeDialog/confirm");
             Assert.True(game.Wait("U_BonusDialog/bonusContaier/U_BonusItem"));

@@ -13,7 +13,7 @@ public class RecordJobTests
 
     static void OpenOwnLog(Game game)
     {
-        game.Click("Info/history");
+        game.InfoMenu("history");
         Assert.True(WatchPlayJobTests.Until(() => Player.Find("U_CatchLog/nickname") != null && game.Text("U_CatchLog/nickname") != ""));
     }
 
@@ -32,7 +32,7 @@ public class RecordJobTests
             Assert.Equal("defaultSprite", Face("U_CatchLog/headIcon"));
 
             game.Click("U_CatchLog/menu");
-            game.Click("U_CatchLog/picture");
+            game.Click("U_CatchLog/contextMenu/picture");
             Assert.True(WatchPlayJobTests.Until(() => AccountManager.getInstance().HeadURL != ""));
             Assert.Equal(game.Server.GetAccount(10001).headurl, AccountManager.getInstance().HeadURL);
             Assert.True(WatchPlayJobTests.Until(() => Face("U_CatchLog/headIcon") != "defaultSprite"));
@@ -55,6 +55,7 @@ public class RecordJobTests
             Assert.Equal("抓娃娃小能手", game.Text("U_CatchLog/nickname"));
             Assert.Equal("3", game.Text("U_CatchLog/winCount"));
             Assert.Null(Player.Find("U_CatchLog/menu"));
+            Assert.Null(Player.Find("U_CatchLog/contextMenu/photo"));
             game.Click("U_CatchLog/addFavourite");
             Assert.True(WatchPlayJobTests.Until(() => game.Text("U_CatchLog/favouriteCount") == "1"));
             Assert.Contains(10001L, game.Server.GetAccount(10002).fans);
@@ -100,10 +101,36 @@ public class RecordJobTests
             OpenOwnLog(game);
             game.Click("U_CatchBlock/view");
             game.Click("U_MoviePlayer/share");
-            game.Click("U_MoviePlayer/shareMsg");
+            game.Click("U_MoviePlayer/contextMenu/shareMsg");
             Assert.Matches("^video msg http://127.0.0.1:\\d+/files/replay/\\d+\\.mp4$", UnityPluginsJava.Shares[UnityPluginsJava.Shares.Count - 1]);
             game.Click("U_CatchLog/close");
             Assert.Null(Player.Find("U_MoviePlayer"));
+        }
+    }
+
+    [Fact]
+    public void TheInfoLogAndShareMenusComeInOnTheirButtonAndLeaveOnCancel()
+    {
+        using (Game game = new Game())
+        {
+            game.LogOn();
+            Assert.Null(Player.Find("U_Shop/Info"));
+            game.Click("U_Shop/Buttons/info");
+            Assert.NotNull(Player.Find("U_Shop/Info/history"));
+            game.Click("U_Shop/Buttons/info");
+            Assert.Null(Player.Find("U_Shop/Info"));
+
+            OpenOwnLog(game);
+            Assert.Null(Player.Find("U_CatchLog/contextMenu"));
+            game.Click("U_CatchLog/menu");
+            game.Click("U_CatchLog/contextMenu/cancel");
+            Assert.Null(Player.Find("U_CatchLog/contextMenu"));
+
+            game.Click("U_CatchBlock/view");
+            Assert.Null(Player.Find("U_MoviePlayer/contextMenu"));
+            game.Click("U_MoviePlayer/share");
+            game.Click("U_MoviePlayer/contextMenu/cancel");
+            Assert.Null(Player.Find("U_MoviePlayer/contextMenu"));
         }
     }
 

@@ -65,7 +65,7 @@ public class ScreenServiceJobTests
             List<string> played = AudioManager.getInstance().GetComponents<AudioSource>()[0].Played;
             Assert.Single(played);
             Assert.StartsWith("lobby", played[0]);
-            game.Click("Info/logout");
+            game.InfoMenu("logout");
             Assert.True(game.Wait("entry/norvelinEntry", 20f));
             game.LogOn();
             Assert.Equal(2, played.Count);
