@@ -67,7 +67,7 @@ public class BannerItem : MonoBehaviour {
 					break;
 
 				case BannerItem.Status.LOTTERY:
-					UIView lottery = UIRoot.Root.AddView("UI/U_Lottery", Vector3.zero, Vector3.one, Quaternion.identity);
+					GetComponentInParent<Shop>().ShowWelfare();
 					break;
 
 				case BannerItem.Status.INVITE:

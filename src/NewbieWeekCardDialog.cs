@@ -15,24 +15,42 @@ public class NewbieWeekCardDialog : FadeDialog
     /// </summary>
     [SerializeField]
     private List<Sprite> sprites = new List<Sprite>();
+    private bool filled;
 
     /// <summary>
-    /// Both the login sync (1032) and the lobby's start ask for it: it opens once.
+    /// Both the login sync (1032) and the lobby's start ask for it: it opens once, and one already
+    /// open comes to the front, over the lobby added after it, filled if the card list has come
+    /// since.
     /// </summary>
     public static void Show()
     {
-        if (FindObjectOfType<NewbieWeekCardDialog>() == null)
+        NewbieWeekCardDialog open = FindObjectOfType<NewbieWeekCardDialog>();
+        if (open == null)
             FadeDialog.Show(null, "UI/U_NewbieWeekCardDialog");
+        else
+        {
+            open.transform.SetAsLastSibling();
+            open.Fill();
+        }
     }
 
     protected override void onCreate()
     {
         base.onCreate();
+        Fill();
+    }
+
+    /// <summary>
+    /// Fills the days once the user's card and the card list are both known.
+    /// </summary>
+    private void Fill()
+    {
         CardManager cards = SingletonBehaviour<CardManager>.getInstance();
         UserCardData data = cards.TodayGetNewbieWeekCard;
         CardData card = cards[cards.NewbieWeekCardPid];
-        if (data == null || card == null)
+        if (filled || data == null || card == null)
             return;
+        filled = true;
         int claimed = Claimed(data);
         // A card listing fewer days than tiles gives its last day's reward on the days after.
         for (int i = 0; i < items.Count && card.Bonus.Length > 0; i++)

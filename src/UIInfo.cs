@@ -140,6 +140,7 @@ public class UIInfo : UIView
     }
     public void onAccountLogin()
     {
+        login.gameObject.SetActive(!SingletonBehaviour<AccountManager>.getInstance().isPlatformAccount);
     }
 
     public void Show()

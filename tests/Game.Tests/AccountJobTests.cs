@@ -171,6 +171,8 @@ public class AccountJobTests
             Assert.Equal(guest, AccountManager.getInstance().AccountID);
             Assert.Equal(name, AccountManager.getInstance().NickName);
             Assert.Equal("13900000002", game.Server.GetAccount(guest).phone);
+            Assert.NotNull(Player.Find("U_Shop/Info/logout"));
+            Assert.Null(Player.Find("U_Shop/Info/login"));
         }
     }
 

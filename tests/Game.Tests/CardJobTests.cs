@@ -77,6 +77,7 @@ public class CardJobTests
             game.LogOn();
             Assert.True(game.Wait("U_NewbieWeekCardDialog/days/day7/gain"));
             Assert.Single(UIRoot.Root.GetComponentsInChildren<NewbieWeekCardDialog>());
+            Assert.True(Player.Find("U_NewbieWeekCardDialog").transform.GetSiblingIndex() > Player.Find("U_Shop").transform.GetSiblingIndex());
             Assert.Equal("金币 X 50", game.Text("days/day7/gain"));
             Assert.False(Player.Find("days/day2").GetComponent<ExtButton>().interactable);
             game.Click("U_NewbieWeekCardDialog/days/day1");

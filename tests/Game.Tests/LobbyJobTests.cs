@@ -145,6 +145,17 @@ public class LobbyJobTests
             game.Click("Banner/strip/current");
             Assert.NotNull(Player.Find("U_Help/invite"));
             game.Click("U_Help/close");
+            for (int visit = 0; visit < 2; visit++)
+            {
+                banner = Player.Find("Banner/strip/current").GetComponent<BannerItem>();
+                banner.SetImage(2, null);
+                game.Click("Banner/strip/current");
+                game.Click("U_Lottery/close");
+                Assert.True(game.Wait("U_Shop"));
+                Engine.Run(1f);
+            }
+            Assert.Single(UIRoot.Root.GetComponentsInChildren<Shop>());
+            banner = Player.Find("Banner/strip/current").GetComponent<BannerItem>();
             banner.SetImage(4, null);
             game.Click("Banner/strip/current");
             Assert.Contains("http://www.clawgame.example/event.html", Application.OpenedUrls);
