@@ -223,7 +223,7 @@ namespace ServerStandIn
         void LoadSeed()
         {
             foreach (JsonNode m in seed["machines"].AsArray()) machines.Add(L(m["index"]), new Machine { no = L(m["index"]), model = L(m["modelid"]), fee = (int)L(m["fee"]), flag = (int)L(m["flag"]) });
-            List<Tuple<Account, JsonNode>> seeded = new List<Tuple<Account, JsonNode>>();
+            List<Tuple<Account, Machine, DateTime>> seeded = new List<Tuple<Account, Machine, DateTime>>();
             foreach (JsonNode n in seed["accounts"].AsArray())
             {
                 Account a = NewAccount(L(n["guestno"]), (string)n["nickname"]);
@@ -235,7 +235,7 @@ namespace ServerStandIn
                 foreach (JsonNode x in List(n["addresses"])) AddAddress(a, x["name"], x["phone"], x["address"], x["zipcode"]);
                 foreach (JsonNode x in List(n["cards"])) AddCard(a, (int)L(x["cardid"]), Ago(x["days"]));
                 foreach (JsonNode x in List(n["spends"])) a.spends.Add(new KeyValuePair<DateTime, int>(Ago(x["days"]), (int)L(x["coins"])));
-                foreach (JsonNode x in List(n["catches"])) seeded.Add(Tuple.Create(a, x));
+                foreach (JsonNode x in List(n["catches"])) seeded.Add(Tuple.Create(a, machines[L(x["machine"])], Ago(x["days"])));
                 if (n["mobilephone"] != null)
                 {
                     SdkUser u = new SdkUser { userid = sdkUsers.Count + 1, mobilephone = L(n["mobilephone"]), password = (string)n["password"], guestno = a.guestno };
@@ -245,7 +245,7 @@ namespace ServerStandIn
                 }
             }
             // Numbered oldest first, so that a later catch has the higher no, as new wins do.
-            foreach (Tuple<Account, JsonNode> x in seeded.OrderBy(k => Ago(k.Item2["days"]))) AddCatch(x.Item1, machines[L(x.Item2["machine"])], Ago(x.Item2["days"]));
+            foreach (Tuple<Account, Machine, DateTime> x in seeded.OrderBy(k => k.Item3)) AddCatch(x.Item1, x.Item2, x.Item3);
         }
 
         // ---- helpers shared by the three servers ----

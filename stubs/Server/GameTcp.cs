@@ -347,16 +347,17 @@ namespace ServerStandIn
                 Send(c, 1004, Result("WAWAJI_INDEX_INVALID"));
                 return;
             }
+            int fee = Fee(m.fee, m.streak);
             string error = m.flag == 1 ? "SERVER_MAINTAINING" : m.flag == 2 ? "OUTOFSTOCK"
                 : (m.holder != 0 && m.holder != a.guestno) || (m.holder == 0 && m.queue.Count > 0 && m.queue[0] != a.guestno) ? "IN_PLAY"
                 : m.round != null ? "IN_PROGRESS"
-                : a.free <= 0 && a.money < Fee(m.fee, m.streak) ? "BALANCECRORR" : null;
+                : a.free <= 0 && a.money < fee ? "BALANCECRORR" : null;
             if (error != null)
             {
                 Send(c, 1004, Result(error));
                 return;
             }
-            int fee = Fee(m.fee, m.streak++);
+            m.streak++;
             if (a.free > 0) a.free--;
             else
             {

@@ -115,9 +115,10 @@ namespace UnityEngine
         public static void Swipe(Vector2 from, Vector2 to)
         {
             Input.Swipe(from, to);
-            GameObject go = Hit(from);
-            while (go != null && go.GetComponents<IDragHandler>().Length == 0) go = go.transform.parent == null ? null : go.transform.parent.gameObject;
-            if (go == null) return;
+            GameObject hit = Hit(from);
+            IDragHandler handler = hit == null ? null : hit.transform.GetComponentInParent<IDragHandler>();
+            if (handler == null) return;
+            GameObject go = ((Component)handler).gameObject;
             PointerEventData data = new PointerEventData();
             data.position = data.pressPosition = from;
             foreach (IBeginDragHandler h in go.GetComponents<IBeginDragHandler>()) if (Live(h)) h.OnBeginDrag(data);
@@ -136,14 +137,12 @@ namespace UnityEngine
         static GameObject Hit(Vector2 point)
         {
             GameObject hit = null;
-            Vector3[] c = new Vector3[4];
             foreach (GameObject root in Engine.Roots())
             {
                 if (!root.activeInHierarchy || root.GetComponent<Canvas>() == null) continue;
                 foreach (Transform t in root.GetComponentsInChildren<Transform>(false))
                 {
-                    ((RectTransform)t).GetWorldCorners(c);
-                    if (point.x < Mathf.Min(c[0].x, c[2].x) || point.x > Mathf.Max(c[0].x, c[2].x) || point.y < Mathf.Min(c[0].y, c[2].y) || point.y > Mathf.Max(c[0].y, c[2].y)) continue;
+                    if (!((RectTransform)t).rect.Contains(t.InverseTransformPoint(point))) continue;
                     foreach (Component x in t.gameObject.components)
                         if (Live(x) && (x is IEventSystemHandler || (x is Graphic && ((Graphic)x).raycastTarget))) hit = t.gameObject;
                 }

@@ -101,8 +101,7 @@ public class LobbyJobTests
             Assert.Equal(ErrorMessage.GetContext(-13), game.Text("U_MessageDialog/content"));
             game.Click("U_MessageDialog/confirm");
             Assert.True(game.Wait("U_Shop") && Engine.RunUntil(() => Badge(1, "repair")));
-            foreach (UIShopItem tile in Player.Find("List/Content").GetComponentsInChildren<UIShopItem>())
-                if (tile.ID == 1) Player.Click(tile.gameObject);
+            WatchPlayJobTests.Tap(1);
             Assert.Null(Player.Find("U_LoadingDialog"));
 
             Assert.True(Engine.RunUntil(() => !Badge(1, "repair")));

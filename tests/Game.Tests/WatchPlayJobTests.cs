@@ -17,8 +17,8 @@ public class WatchPlayJobTests
         return Until(() => Player.Find(path) != null);
     }
 
-    /// <summary>Taps the lobby tile of machine no: 1001 goes out behind the loading dialog.</summary>
-    internal static void Enter(Game game, long no)
+    /// <summary>Taps the lobby tile of machine no.</summary>
+    internal static void Tap(long no)
     {
         foreach (UIShopItem tile in Player.Find("U_Shop").GetComponentsInChildren<UIShopItem>())
             if (tile.ID == no)
@@ -26,6 +26,12 @@ public class WatchPlayJobTests
                 Player.Click(tile.gameObject);
                 break;
             }
+    }
+
+    /// <summary>Taps the lobby tile of machine no: 1001 goes out behind the loading dialog.</summary>
+    internal static void Enter(Game game, long no)
+    {
+        Tap(no);
         Assert.NotNull(Player.Find("U_LoadingDialog"));
         Assert.True(game.Wait("U_Watching"), Player.Show());
         Assert.Equal(no, GameManager.getInstance().CurrentGame);
