@@ -117,6 +117,11 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
     }
 
     void OnDestroy() {
+        ResponsePack<TcpMessage.RecvDistributeOrder>.callBack -= OnDistributeOrder;
+        ResponsePack<TcpMessage.RecvAccumulateUpdate>.callBack -= OnAccumulateUpdate;
+        ResponsePack<TcpMessage.RecvUseGameDevice>.callBack -= OnUseGameDevice;
+        ResponsePack<TcpMessage.RecvLogin>.callBack -= this.onServerLogin;
+        ResponsePack<TcpMessage.RecvSyncOrder>.callBack -= this.onSyncOrder;
         // Clearing the session on destroy leaves the analytics profile signed off when the manager
         // goes away.
         Logout();
@@ -238,7 +243,7 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
 
     //  guest
 
-    private void GuestLogin(String deviceid, Action<Int32> callback) {
+    private void GuestLogin(String deviceid, Action<Int32> callback, bool registered = false) {
         HttpMessage.GuestLoginRequest req = new HttpMessage.GuestLoginRequest();
         req.deviceid = deviceid;
         SingletonBehaviour<HttpRequest>.getInstance().Request<HttpMessage.GuestLoginResult>(req, (result) => {
@@ -262,13 +267,17 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
                 onHeadIconUpdate(headurl);
                 StartCoroutine(onAccountLogin(result.errcode, callback));
             }
+            else if (registered) {
+                if (callback != null) {
+                    callback(result.errcode);
+                }
+            }
             else {
                 // A failed guest login is treated as an unknown device: register, then retry the
-                // login. If registration keeps succeeding while login keeps failing, this retries
-                // without end.
+                // login once.
                 GuestRegister(deviceid, (errcode) => {
                     if (errcode == 0) {
-                        GuestLogin(deviceid, callback);
+                        GuestLogin(deviceid, callback, true);
                     }
                     else if (callback != null) {
                         callback(errcode);

@@ -75,7 +75,12 @@ public class Asset_Upgrade : MonoBehaviour {
 		using (WWW www = new WWW (url)) {
             _www = www;
 			yield return www;
-			SaveFile (www);
+			// A failed download stops the queue with its error, so onFinish never reports it done.
+			if (SaveFile (www) == null) {
+				_www = null;
+				tips.text = www.error;
+				yield break;
+			}
 			if (list.Count > 0) {
 				DownloadQueue ();
 			}else {

@@ -126,8 +126,8 @@ public class Login : UIView
 
     private void onLoginResult(int errcode)
     {
-        // Any non-zero platform login code gives the same retry dialog. Confirm runs the whole
-        // AutoLogin again, config request included.
+        // Any non-zero config, platform or server login code gives the same retry dialog. Confirm
+        // runs the whole AutoLogin again, config request included.
         if (errcode != 0)
         {
             MessageDialog.Show(
@@ -152,11 +152,15 @@ public class Login : UIView
         request.type = 1;
         SingletonBehaviour<HttpRequest>.getInstance().Request(request, (HttpMessage.ConfigResult result) =>
         {
-            // A failed config request shows nothing and leaves the screen waiting.
+            // A failed config request gives the retry dialog.
             if (result.errcode == 0)
             {
                 SingletonBehaviour<AccountManager>.getInstance().config = result;
                 SingletonBehaviour<AccountManager>.getInstance().LoginPlatform(true, (errcode) => onLoginResult(errcode));
+            }
+            else
+            {
+                onLoginResult(result.errcode);
             }
         });
     }
@@ -194,6 +198,10 @@ public class Login : UIView
                 () => SingletonBehaviour<NorvelinSDK>.getInstance().Upgrade(result.url),
                 MessageDialog.DialogStyle.OfficialCancel
             );
+        }
+        else
+        {
+            onLoginResult(result.result);
         }
     }
 

@@ -309,12 +309,12 @@ public class MoviePlayer : UIView
 	private IEnumerator ShowProgress(WWW www)
 	{
 		yield return new WaitForSeconds(0.1f);
-		// Shares the progress bar with playback: download progress 0..1 is scaled by 100 while
-		// loading.
-		progress.value = www.progress * 100;
+		// Shares the progress bar with playback: download progress 0..1 while loading.
+		progress.value = www.progress;
 		if (www.progress >= 1f)
 		{
 			string file = SaveMP4File(www);
+			www.Dispose();
 			if (!string.IsNullOrEmpty(file))
 			{
 				player.Path = file;

@@ -10,7 +10,7 @@ public class NorvelinAsset : UIView
     Asset_Upgrade upgrade;
     [SerializeField]
     public string VERSION = "version.cache";
-    string CDN = "http://res.cdn.example/ufo_res/Android/";
+    string CDN = "https://res.cdn.example/ufo_res/Android/";
     public Dictionary<string, string> oldDic;
     public Dictionary<string, string> newDic;
 

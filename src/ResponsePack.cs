@@ -348,7 +348,7 @@ public class TcpRequest : SingletonBehaviour<TcpRequest>
 		if (reqQueue.Count > 0) {
 			RequestPack reqPack = reqQueue.Dequeue ();
 			byte[] sendData = reqPack.pack ();
-			if (sendData.Length < size) {
+			if (sendData.Length < size - start) {
 				Buffer.BlockCopy (sendData, 0, buffer, start, sendData.Length);
 				start += sendData.Length;
 			} else {
@@ -413,7 +413,7 @@ public class TcpResponse : SingletonBehaviour<TcpResponse>
 	{
 		int offset = start;
 		while (offset < start + length) {
-			offset = recvPack.Add (buffer, offset, length);
+			offset = recvPack.Add (buffer, offset, start + length);
 			if (recvPack.isFull ()) {
 				ResponsePack response = ResponsePack.CreatePack (recvPack.head, recvPack.buffer);
 				if (null != response) {

@@ -10,8 +10,12 @@ public class UniClipboard
 	private static IBoard board {
 		get {
 			if(_board == null) {
-				// Every platform gets AndroidBoard. EditorBoard is never chosen here.
+				// The Java class behind AndroidBoard exists only on a device; elsewhere EditorBoard.
+#if UNITY_ANDROID && !UNITY_EDITOR
 				_board = new AndroidBoard ();
+#else
+				_board = new EditorBoard ();
+#endif
 			}
 			return _board;
 		}

@@ -34,7 +34,7 @@ public class WebCamConnection
         get { return path; }
     }
 
-    public static void Connect(string url, System.Action<WebCamConnection> onConnectionCreated, System.Action<WebCamConnection> onConnectionClosed, System.Action<WebCamTextureBuffer.Texture> onTextureReady)
+    public static WebCamConnection Connect(string url, System.Action<WebCamConnection> onConnectionCreated, System.Action<WebCamConnection> onConnectionClosed, System.Action<WebCamTextureBuffer.Texture> onTextureReady)
     {
         Debug.Log("Create WebCamera Connection");
         WebCamConnection webCamConn = new WebCamConnection();
@@ -55,6 +55,7 @@ public class WebCamConnection
             webCamConn.Close();
             webCamConn = null;
         }
+        return webCamConn;
     }
 
     public void Close()
@@ -69,7 +70,8 @@ public class WebCamConnection
             }
             onConnectionCreated = null;
             texture.onTextureReady = null;
-            responseStream.EndRead(asyncResult);
+            // Aborting ends a pending response or read; onAsyncRead ends every read it began.
+            request.Abort();
             responseStream.Dispose();
             response.Close();
         }

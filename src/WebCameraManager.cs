@@ -8,7 +8,7 @@ public class WebCameraManager : SingletonBehaviour<WebCameraManager> {
 	WebCamTextureBuffer.Texture frameBuffer = null;
 	/// <summary>
 	/// shopid and index are set by BindShop. index is the camera id, and ConnectionID reports it
-	/// only while connected.
+	/// only while a connection is open or opening.
 	/// </summary>
 	int shopid = 0, index = 0;
 
@@ -70,7 +70,7 @@ public class WebCameraManager : SingletonBehaviour<WebCameraManager> {
 
 	public void ConnectWebCam(string url) {
 		CloseWebCam();
-		WebCamConnection.Connect(url, onConnected, onDisconnected, onTextureReady);
+		connection = WebCamConnection.Connect(url, onConnected, onDisconnected, onTextureReady);
 	}
 
 	/// <summary>
@@ -84,9 +84,11 @@ public class WebCameraManager : SingletonBehaviour<WebCameraManager> {
 	}
 
 	public void CloseWebCam() {
-		Debug.Log("CloseWebCam: " + connection);
-		if (connection != null) {
-			connection.Close();
+		// A local copy: the stream's thread may clear the field while this runs.
+		WebCamConnection conn = connection;
+		Debug.Log("CloseWebCam: " + conn);
+		if (conn != null) {
+			conn.Close();
 			connection = null;
 		}
 	}

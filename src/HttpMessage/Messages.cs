@@ -545,6 +545,7 @@ namespace HttpMessage
         override protected void serialize(out Dictionary<string, string> dst)
         {
             dst = new Dictionary<string, string>();
+            dst.Add("deviceno", deviceno.ToString());
         }
 
         public override string REQUEST { get { return "/listusercard.php"; } }

@@ -263,6 +263,19 @@ public class AccountJobTests
     }
 
     [Fact]
+    public void ATcpLoginAnsweredWithAnotherErrorOffersTheRetryDialogThatSignsInAgain()
+    {
+        using (Game game = new Game(server => server.LoginResult = -1))
+        {
+            LogOnAs(game, "123456");
+            Assert.Equal("登录失败，按确定重试。", game.Text("U_MessageDialog/content"));
+            game.Server.LoginResult = 0;
+            game.Click("U_MessageDialog/confirm");
+            Assert.True(game.Wait("U_Shop", 30f), Player.Show());
+        }
+    }
+
+    [Fact]
     public void ATcpLoginAnsweredMinusSeventeenOffersTheDownloadPanelThatFetchesTheApk()
     {
         using (Game game = new Game(server => server.LoginResult = -17))

@@ -67,15 +67,17 @@ public class StartPathTests
     }
 
     [Fact]
-    public void AConfigReplyWithAnErrorLeavesTheLoginScreenWaitingWithNoDialog()
+    public void AConfigReplyWithAnErrorShowsTheRetryDialogWhoseConfirmAsksAgain()
     {
         using (Game game = new Game(null, true))
         {
-            Engine.Run(5f);
-            Assert.NotEqual(0, AccountManager.getInstance().config.errcode);
+            Assert.Equal("登录失败，按确定重试。", game.Text("U_MessageDialog/content"));
             Assert.NotNull(Player.Find("U_Login"));
             Assert.Null(Player.Find("U_NorvelinSDK"));
-            Assert.Null(Player.Find("U_MessageDialog"));
+            GameObject dialog = Player.Find("U_MessageDialog");
+            game.Click("U_MessageDialog/confirm");
+            Assert.True(Engine.RunUntil(() => dialog == null && Player.Find("U_MessageDialog") != null));
+            Assert.Null(Player.Find("U_NorvelinSDK"));
         }
     }
 }
