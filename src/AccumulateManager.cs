@@ -123,10 +123,9 @@ public class AccumulateManager : SingletonBehaviour<AccumulateManager>, IDataMan
                     items.Add(item.id, item);
                 }
             }
-            // loadEnd runs only on success, so a failed reply leaves the matching loadStart
-            // without its end.
-            loadEnd();
-            loadEnd = () => { };
         }
+        // A failed reply ends the load too, so the matching loadStart gets its end.
+        loadEnd();
+        loadEnd = () => { };
     }
 }

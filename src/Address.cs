@@ -114,6 +114,8 @@ public class Address : UIView
 
 	void OnAddressRemoved(HttpMessage.RemoveAddressResult result)
 	{
+		// A refused removal leaves the list and the selection as they are.
+		if (result.errcode != 0) return;
 		var addressid = SingletonBehaviour<AddressManager>.getInstance().CurrentID;
 		// After a removal the selection falls back to the manager's current address, and each row
 		// is told which number went so it can drop itself.

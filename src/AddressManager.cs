@@ -193,16 +193,15 @@ public class AddressManager : SingletonBehaviour<AddressManager>, IDataManager
                 defaultId = -1;
                 foreach (AddressData address in result.result)
                 {
-                    addrs.Add(address.no, address);
+                    // Set, not added: two loads in flight may both answer after the one clear.
+                    addrs[address.no] = address;
 
                     defaultId = System.Math.Max(defaultId, address.no);
                 }
-
-                // On an error response loadEnd is never raised and its handlers stay attached for
-                // the next load.
-                loadEnd();
-                loadEnd = () => { };
             }
+            // An error response ends the load too.
+            loadEnd();
+            loadEnd = () => { };
         });
 
     }

@@ -328,8 +328,9 @@ public class CardManager : SingletonBehaviour<CardManager>, IDataManager
 
     public void LoadData(System.Action loadStart, System.Action loadEnd)
     {
-        this.loadStart += loadStart;
-        this.loadEnd += loadEnd;
+        // This login's handlers replace an earlier login's.
+        this.loadStart = loadStart;
+        this.loadEnd = loadEnd;
         // Both coroutines raise loadStart and loadEnd, so each handler runs twice per login.
         StartCoroutine(UpdateCardData());
         StartCoroutine(UpdateUserCardData());
@@ -358,10 +359,9 @@ public class CardManager : SingletonBehaviour<CardManager>, IDataManager
                         AddCard(info);
                     }
                 }
-
-
-                loadEnd();//结束 load cards 事件
             }
+
+            loadEnd();//结束 load cards 事件
         });
     }
     private IEnumerator UpdateUserCardData()
@@ -391,9 +391,9 @@ public class CardManager : SingletonBehaviour<CardManager>, IDataManager
                         AddUserCard(data);
                     }
                 }
-
-                loadEnd();//结束 load userCards 事件
             }
+
+            loadEnd();//结束 load userCards 事件
         });
     }
 	

@@ -164,8 +164,8 @@ public class CartManager : SingletonBehaviour<CartManager>, IDataManager
         this.loadStart += loadStart;
         this.loadEnd += loadEnd;
 
-        // The selection is not cleared here, so it may keep numbers that are not in the reloaded
-        // cart.
+        // The selection goes with the cart it was made in.
+        selection.Clear();
         cart.Clear();
         StartCoroutine(UpdateCartData());
     }
@@ -209,10 +209,9 @@ public class CartManager : SingletonBehaviour<CartManager>, IDataManager
                 {
                     AddItem(data);
                 }
-
-                loadEnd();
-                loadEnd = () => { };
             }
+            loadEnd();
+            loadEnd = () => { };
         });
     }
 

@@ -148,6 +148,7 @@ public class CatchLog : UIView
 			
 			HttpMessage.UploadImageRequest request = new HttpMessage.UploadImageRequest();
 			request.png = texture.EncodeToPNG();
+			Destroy(texture);
 			SingletonBehaviour<HttpRequest>.getInstance().Request<HttpMessage.UploadImageResult>(
 				request, onImageUploaded
 			);

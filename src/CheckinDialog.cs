@@ -126,7 +126,7 @@ public class CheckinDialog : FadeDialog
 			if (result.itemid > 0)
 			{
 				bonus.Add(result.itemid, (int)result.count);
-				CartManager.getInstance().AddItem(result.no, result.itemid, bonus.Count);
+				CartManager.getInstance().AddItem(result.no, result.itemid, (int)result.count);
 			}
 			if (bonus.Count > 0)
 			{

@@ -53,8 +53,8 @@ public class CheckinManager : SingletonBehaviour<CheckinManager>, IDataManager {
                     bonus.Add(checkin.id, checkin);
                 }
             }
-            loadEnd();
         }
+        loadEnd();
     }
 
     void OnRecvCheckinStatus(TcpMessage.RecvCheckinStatus result) {
@@ -74,12 +74,12 @@ public class CheckinManager : SingletonBehaviour<CheckinManager>, IDataManager {
             DateTime dateNow = DateTime.Now;
             // True only when the sign date is the same calendar day as the device's local clock.
             checkedToday = (dateChecked.Year == dateNow.Year && dateChecked.DayOfYear == dateNow.DayOfYear);
-
-            loadEnd();
-            // Resetting drops the listeners LoadData added, so each call's listeners last one load
-            // cycle.
-            loadStart = () => { };
-            loadEnd = () => { };
         }
+
+        // A failed reply ends the load too. Resetting drops the listeners LoadData added, so each
+        // call's listeners last one load cycle.
+        loadEnd();
+        loadStart = () => { };
+        loadEnd = () => { };
     }
 }

@@ -42,7 +42,7 @@ public class Help : UIView
                     picture.type = Image.Type.Simple;
                     // Height follows the image's aspect ratio at the current width: a 600-wide
                     // rect and a 1200x800 texture give a height of 600 / 1200 * 800 = 400.
-                    picture.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, picture.rectTransform.rect.width / tex.width * tex.height);
+                    picture.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, picture.rectTransform.rect.width / tex.width * tex.height);
                 }
             }
         );

@@ -133,6 +133,7 @@ public class Lottery : UIView
     }
 
     private bool init = false;
+    private int answered = 0;
     private List<Item> items = new List<Item>();
     private HttpMessage.LotteryResult lottery = new HttpMessage.LotteryResult();
     /// <summary>
@@ -171,7 +172,9 @@ public class Lottery : UIView
     protected override void onDestroy()
     {
         base.onDestroy();
-        // Freeing the sprites built from downloaded textures is why a collection is forced here.
+        // The sprites built from downloaded textures are destroyed, then a collection is forced.
+        foreach (Item item in items)
+            Destroy(item.sprite);
         GC.Collect();
     }
 
@@ -183,9 +186,10 @@ public class Lottery : UIView
             items.Add(new Item() { id = id, sprite = sp });
         }
 
-        // The reels are filled once six icons are loaded, or sooner if fewer items exist. Icons
-        // that arrive later only go into the random pool.
-        if (items.Count >= 6 || items.Count == SingletonBehaviour<LotteryManager>.getInstance().ItemCount)
+        // The reels are filled once six icons are loaded, or once every item's icon has answered
+        // if fewer items exist. Icons that arrive later only go into the random pool.
+        answered++;
+        if (items.Count >= 6 || (answered == SingletonBehaviour<LotteryManager>.getInstance().ItemCount && items.Count > 0))
         {
             if (!init)
             {
@@ -299,14 +303,14 @@ public class Lottery : UIView
                 }
                 else if (steps.Count == 2)
                 {
+                    // With a single item the third reel can only match the first.
+                    foreach (var pair in steps)
+                    {
+                        id = Math.Abs(pair.Value);
+                        break;
+                    }
                     if (items.Count > 1)
                     {
-                        foreach (var pair in steps)
-                        {
-                            id = Math.Abs(pair.Value);
-                            break;
-                        }
-
                         int idx = 0;
                         do
                         {
@@ -477,22 +481,24 @@ public class Lottery : UIView
     /// </summary>
     IEnumerator onLotteryBonus()
     {
+        // Kept before the wait: a new draw in the meantime clears lottery.
+        HttpMessage.LotteryResult won = new HttpMessage.LotteryResult { itemid = lottery.itemid, bonus = lottery.bonus, count = lottery.count };
         yield return new WaitForSeconds(2);
-        if (lottery.bonus == ItemManager.MONEY)
+        if (won.bonus == ItemManager.MONEY)
         {
-            SingletonBehaviour<AccountManager>.getInstance().AddMoney(lottery.count);
+            SingletonBehaviour<AccountManager>.getInstance().AddMoney(won.count);
         }
-        else if (lottery.bonus == ItemManager.TICKET)
+        else if (won.bonus == ItemManager.TICKET)
         {
-            SingletonBehaviour<AccountManager>.getInstance().AddFreeTime(lottery.count);
+            SingletonBehaviour<AccountManager>.getInstance().AddFreeTime(won.count);
         }
-        else if (lottery.bonus == ItemManager.POINT)
+        else if (won.bonus == ItemManager.POINT)
         {
-            SingletonBehaviour<AccountManager>.getInstance().AddAccumulate(lottery.count);
+            SingletonBehaviour<AccountManager>.getInstance().AddAccumulate(won.count);
         }
         else
         {
-            SingletonBehaviour<CartManager>.getInstance().AddItem(lottery.itemid, lottery.bonus, lottery.count);
+            SingletonBehaviour<CartManager>.getInstance().AddItem(won.itemid, won.bonus, won.count);
         }
     }
 

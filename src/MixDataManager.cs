@@ -47,8 +47,7 @@ public class MixDataManager : SingletonBehaviour<MixDataManager>, IDataManager
     }
 
     /// <summary>
-    /// Lists are appended to, never cleared, so a second login adds the banners again after the
-    /// first set.
+    /// A new list replaces the one from an earlier login.
     /// </summary>
     private void loadBanner(Action loadStart, Action loadEnd)
     {
@@ -57,10 +56,12 @@ public class MixDataManager : SingletonBehaviour<MixDataManager>, IDataManager
         HttpRequest.getInstance().Request<HttpMessage.BannerListResult>(req, 
         (HttpMessage.BannerListResult result) =>
         {
-            // On a nonzero errcode loadEnd is never called and all fields keep their previous
-            // values.
+            // On a nonzero errcode all fields keep their previous values.
             if (result.errcode == 0)
             {
+                bannerList.Clear();
+                extraList.Clear();
+                statusList.Clear();
                 bannerList.AddRange(result.pics);
                 extraList.AddRange(result.extras);
                 statusList.AddRange(result.statuses);
@@ -78,11 +79,16 @@ public class MixDataManager : SingletonBehaviour<MixDataManager>, IDataManager
                 (long id, string text) =>
                 {
                     // The text is a comma-separated list; "a,b,,c" gives four entries, one of them
-                    // empty.
-                    RegWords.words = new List<string>(text.Split(','));
+                    // empty. A word list that fails to load keeps the old one.
+                    if (text != null)
+                        RegWords.words = new List<string>(text.Split(','));
                     loadEnd();
                 });
                 
+            }
+            else
+            {
+                loadEnd();
             }
         });
     }

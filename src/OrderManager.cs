@@ -88,11 +88,10 @@ public class OrderManager : SingletonBehaviour<OrderManager>, IDataManager
                 {
                     AddOrder(data);
                 }
-                // On a nonzero errcode loadEnd stays pending and fires with the next successful
-                // load.
-                loadEnd();
-                loadEnd = () => { };
             }
+            // A nonzero errcode ends the load too.
+            loadEnd();
+            loadEnd = () => { };
         });
     }
     /// <summary>

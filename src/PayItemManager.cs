@@ -100,9 +100,9 @@ public class PayItemManager : SingletonBehaviour<PayItemManager>, IDataManager
                 {
                     AddItem(item);
                 }
-                loadEnd();
-                loadEnd = () => {};
             }
+            loadEnd();
+            loadEnd = () => {};
         });
     }
 

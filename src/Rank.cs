@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Leaderboard with two categories (currType) and two periods (currentType). Data is looked up by
-/// the key period + category * 2, which gives keys 0 to 3.
+/// Leaderboard with two periods (currType) and two categories (currentType). Data is looked up by
+/// the key category + period * 2, which gives keys 0 to 3.
 /// </summary>
 public class Rank : UIView
 {
@@ -125,7 +125,7 @@ public class Rank : UIView
 		currentType = type;
 		content.RemoveChildren();
 		int rankNumber = 0;
-		// For example, category 1 with period 0 reads key 2.
+		// For example, category 0 (consumption) with period 1 (weekly) reads key 2.
 		List<RankData> datas = SingletonBehaviour<RankManager>.getInstance().AllItems(type + currType * 2);
 		GameObject template = SingletonBehaviour<PrefabsManager>.getInstance().Load("UI/U_RankItem");
 		for (int i = 0; i < rankButton.Count; ++i)
@@ -151,7 +151,7 @@ public class Rank : UIView
 		rank.text = rankNumber > 0 ? string.Format("{0}", rankNumber) : "/";
 		nickname.text = SingletonBehaviour<AccountManager>.getInstance().NickName;
 		point.text = string.Format("{0}", SingletonBehaviour<RankManager>.getInstance().SelfRank(type + currType * 2));
-		// The help button is only available for period 0, and the tip is always closed after a
+		// The help button is only available for category 0, and the tip is always closed after a
 		// switch.
 		helpButton.gameObject.SetActive(currentType == 0);
 		tip.gameObject.SetActive(false);

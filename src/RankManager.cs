@@ -72,9 +72,9 @@ public class RankManager : SingletonBehaviour<RankManager>, IDataManager
                     ranks[0].Add(result.list[i]);
                 }
                 selfRank[0] = result.point;
-                // A failed board never calls loadEnd, so a caller counting to four never finishes.
-                loadEnd();
             }
+            // Every board ends its load, a failed one too, so a caller counting to four finishes.
+            loadEnd();
         });
     }
 
@@ -95,8 +95,8 @@ public class RankManager : SingletonBehaviour<RankManager>, IDataManager
                     ranks[1].Add(result.list[i]);
                 }
                 selfRank[1] = result.point;
-                loadEnd();
             }
+            loadEnd();
         });
     }
 
@@ -118,8 +118,8 @@ public class RankManager : SingletonBehaviour<RankManager>, IDataManager
                     ranks[2].Add(result.list[i]);
                 }
                 selfRank[2] = result.point;
-                loadEnd();
             }
+            loadEnd();
         });
     }
 
@@ -140,8 +140,8 @@ public class RankManager : SingletonBehaviour<RankManager>, IDataManager
                     ranks[3].Add(result.list[i]);
                 }
                 selfRank[3] = result.point;
-                loadEnd();
             }
+            loadEnd();
         });
     }
 }

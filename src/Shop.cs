@@ -172,8 +172,7 @@ public class Shop : UIView
                 lastShop = 0;
             headCursor = 0;
             tileCursor = 0;
-            // Walks backwards so Remove does not shift indices that have not been visited yet. i
-            // is the machine's index before removals, and headCursor takes that value.
+            // Walks backwards so Remove does not shift indices that have not been visited yet.
             for (int i = shopList.Count - 1; i >= 0; i--)
             {
                 ShopInfo shop = shopList[i];
@@ -186,15 +185,10 @@ public class Shop : UIView
                 {
                     shopList.Remove(shop);
                 }
-
-                // This check also runs for machines just removed, so a filtered-out lastShop still
-                // sets headCursor.
-                if (shop.shopid == lastShop)
-                {
-                    headCursor = i;
-                }
             }
 
+            // headCursor is lastShop's place in the list that is left, or the top if it was removed.
+            headCursor = Math.Max(shopList.FindIndex(shop => shop.shopid == lastShop), 0);
 
             lastShop = 0;
             // When nothing matches, the tiles keep their previous contents.

@@ -212,10 +212,11 @@ public class ShopManager : SingletonBehaviour<ShopManager>, IDataManager {
 			for (int i = 0; i < result.devices.Length; i++) {
 				AddShop(result.devices[i]);
 			}
-			// Reset after firing so that a later device list does not call earlier loaders again.
-			loadEnd();
-			loadEnd = delegate {};
 		}
+		// Reset after firing so that a later device list does not call earlier loaders again; a
+		// failed list ends the load too.
+		loadEnd();
+		loadEnd = delegate {};
 	}
 
 	void onCatchDoll(TcpMessage.RecvBroadcastCatchDoll result) {

@@ -42,10 +42,13 @@ public class UIGameLose : MonoBehaviour {
 	}
 
 	void OnDisable() {
-		// Removes the countdown added in OnEnable so re-enabling does not add a second one.
+		// Removes the countdown added in OnEnable so re-enabling does not add a second one; a
+		// finished countdown has removed itself.
 		UICountdown com = gameObject.GetComponent <UICountdown>();
-		Debug.LogWarning("Destroy Countdown: " + com.name);
-		GameObject.Destroy(com);
+		if (com != null) {
+			Debug.LogWarning("Destroy Countdown: " + com.name);
+			GameObject.Destroy(com);
+		}
 	}
 	public void Home() {
 		gameObject.SetActive(false);

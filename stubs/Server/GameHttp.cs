@@ -69,7 +69,7 @@ namespace ServerStandIn
                 if (sid != null && sessions.TryGetValue(sid, out g)) r.me = Find(g);
                 try
                 {
-                    reply = r.me == null && !Open.Contains(path) ? Err("ERR_USER_NOT_LOGIN") : handler(r);
+                    reply = r.me == null && !Open.Contains(path) ? Err("ERR_USER_NOT_LOGIN") : Failing.Contains(path) ? Err("ERR_SYSTEM") : handler(r);
                 }
                 catch (Exception e)
                 {

@@ -149,6 +149,8 @@ namespace ServerStandIn
 
         /// <summary>TCP 1000 result for every login: 0, -16 (maintenance) or -17 (version too old).</summary>
         public int LoginResult;
+        /// <summary>HTTP paths and TCP command ids ("/cartinfo.php", "1022") answered with ERR_SYSTEM.</summary>
+        public readonly HashSet<string> Failing = new HashSet<string>();
         /// <summary>Delay before the TCP 1028 ping reply.</summary>
         public int PingDelayMs;
         /// <summary>Result of the next catch; back to Rule once used.</summary>

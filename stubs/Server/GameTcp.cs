@@ -185,6 +185,11 @@ namespace ServerStandIn
             }
             Account a = Find(c.guest);
             if (a == null) return;
+            if (Failing.Contains(cmd.ToString()))
+            {
+                Send(c, cmd, Result("ERR_SYSTEM"));
+                return;
+            }
             Machine m;
             machines.TryGetValue(L(req["no"]), out m);
             if (cmd >= 1005 && cmd <= 1007) claw.Add((cmd + " " + req["no"] + " " + req["cmd"]).Trim());
@@ -305,7 +310,7 @@ namespace ServerStandIn
             JsonArray stocks = new JsonArray();
             foreach (Machine x in machines.Values)
             {
-                stocks.Add(new JsonObject { ["id"] = x.model, ["point"] = x.fee, ["buy"] = L(Item(x.model)["pricegold"]), ["drop"] = catches.Count(k => L(k["dolls"]) == x.model) });
+                stocks.Add(new JsonObject { ["id"] = x.model, ["point"] = x.fee, ["buy"] = L(Item(x.model)?["pricegold"]), ["drop"] = catches.Count(k => L(k["dolls"]) == x.model) });
             }
             return stocks;
         }

@@ -243,10 +243,21 @@ public class AccountJobTests
         using (Game game = new Game())
         {
             game.LogOn();
+            game.Click("U_Shop/Buttons/cart");
+            Assert.True(Engine.RunUntil(() => UIRoot.Root.GetComponentsInChildren<UICartItem>().Length == 2));
+            Player.Click(PrizeJobTests.Row<UICartItem>("小熊玩偶").transform.Find("check").gameObject);
+            game.Click("U_Cart/close");
             game.InfoMenu("logout");
             Assert.True(game.Wait("entry/norvelinEntry"), Player.Show());
             Assert.Null(Player.Find("U_Shop"));
             Assert.Equal(0, AccountManager.getInstance().AccountID);
+
+            // Signing in again starts the cart's selection and the banners afresh.
+            game.LogOn();
+            Assert.Equal(6, MixDataManager.getInstance().Banners.Count);
+            game.Click("U_Shop/Buttons/cart");
+            Assert.True(Engine.RunUntil(() => UIRoot.Root.GetComponentsInChildren<UICartItem>().Length == 2));
+            Assert.Null(Player.Find("U_Cart/bottomBar/badge"));
         }
     }
 

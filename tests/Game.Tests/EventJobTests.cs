@@ -154,6 +154,44 @@ public class EventJobTests
         }
     }
 
+    /// <summary>Logs on to a server whose seed the change makes, and opens the lottery.</summary>
+    static Game Lottery(Action<System.Text.Json.Nodes.JsonObject> change, long next)
+    {
+        Game game = new Game(s => s.Settings.seed = Stage.Seed(change));
+        game.Server.NextLottery = next;
+        game.LogOn();
+        game.Click("U_AdvDialog/close");
+        game.Click("U_CheckinDialog/close");
+        game.Click("Buttons/welfare");
+        return game;
+    }
+
+    [Fact]
+    public void ADrawStartedRightAfterAWinStillGetsTheWonReward()
+    {
+        using (Game game = Lottery(seed => { seed["lottery"]["limit"] = 0; seed["lottery"]["cooldown"] = 0; }, 2))
+        {
+            Draw(game);
+            Assert.True(game.Wait("rewardPad"));
+            game.Click("rewardPad/btn");
+            game.Server.NextLottery = 0;
+            game.Click("U_Lottery/play");
+            Engine.Run(2.5f);
+            Assert.Equal(550, AccountManager.getInstance().Money);
+        }
+    }
+
+    [Fact]
+    public void AMissWithASingleLotteryItemStillEndsTheRound()
+    {
+        using (Game game = Lottery(seed => seed["lottery"]["items"].AsArray().RemoveRange(1, 5), 0))
+        {
+            Draw(game);
+            Assert.True(game.Wait("U_MessageDialog"));
+            Assert.Equal("亲爱的，还是去抓娃娃吧。", game.Text("U_MessageDialog/content"));
+        }
+    }
+
     [Fact]
     public void LotteryAfterTheDailyLimitOffersNoDraw()
     {

@@ -127,6 +127,25 @@ public class LobbyJobTests
     }
 
     [Fact]
+    public void BackFromAMachineTheListOpensAtItPastAMachineWithNoKnownPrize()
+    {
+        string seed = Stage.Seed(s => s["machines"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["index"] = 7, ["modelid"] = 999, ["fee"] = 20, ["flag"] = 0 }));
+        using (Game game = new Game(s => s.Settings.seed = seed))
+        {
+            game.LogOn();
+            ShopManager.getInstance()[7].sortid = 0;
+            for (long no = 1; no <= 6; no++)
+                ShopManager.getInstance()[no].sortid = no;
+            WatchPlayJobTests.Enter(game, 4);
+            Engine.Run(1f);
+            game.Click("U_Watching/back");
+            Assert.True(game.Wait("U_Shop"));
+            Engine.Run(0.5f);
+            Assert.Equal(4, Player.Find("List/Content/tile1").GetComponent<UIShopItem>().ID);
+        }
+    }
+
+    [Fact]
     public void ABannerOpensWhatItsStatusSays()
     {
         using (Game game = new Game())

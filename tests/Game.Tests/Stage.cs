@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +68,16 @@ public static class Stage
         string dir = Path.Combine(Path.GetTempPath(), "clawgame-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         return dir;
+    }
+
+    /// <summary>A changed copy of the server stand-in's seed, for ServerSettings.seed.</summary>
+    public static string Seed(Action<JsonObject> change)
+    {
+        JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))).AsObject();
+        change(seed);
+        string file = Path.Combine(Folder(), "seed.json");
+        File.WriteAllText(file, seed.ToJsonString());
+        return file;
     }
 
     /// <summary>Writes the server list the program reads, pointing at this machine's ports, beside the city names.</summary>

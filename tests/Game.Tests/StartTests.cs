@@ -47,6 +47,18 @@ public class StartPathTests
     }
 
     [Fact]
+    public void ListsTheServerFailsToSendStillEndTheLoadingBarAndTheLobbyOpens()
+    {
+        string[] failing = { "/cartinfo.php", "/cartinfo2.php", "/listcard.php", "/listusercard.php", "/bannerlist.php", "/queryaddress.php",
+            "/listshopitem.php", "/rankconsume.php", "/rankclaw.php", "/rankconsumeweek.php", "/rankclawweek.php", "1022", "1025", "1026", "1036" };
+        using (Game game = new Game(server => server.Failing.UnionWith(failing)))
+        {
+            game.LogOn();
+            Assert.Empty(MixDataManager.getInstance().Banners);
+        }
+    }
+
+    [Fact]
     public void TurningTheScreenAppliesTheOtherOrientationToTheCanvasAndThePrefabs()
     {
         using (Game game = new Game())
