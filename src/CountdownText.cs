@@ -6,6 +6,7 @@ using UnityEngine.UI;
 public class  CountDownText : MonoBehaviour {
 	[SerializeField] private Text label;
 	private float second = 0f;
+	private bool started = false;
 
 	public event Action onFinish = delegate() { };
 
@@ -22,13 +23,17 @@ public class  CountDownText : MonoBehaviour {
 	private void Awake() {
 		label = gameObject.GetComponent<Text>();
 		Debug.LogWarning(label);
+		// Update waits for StartCount, which may come before this, so no countdown ends before
+		// one starts.
+		this.enabled = started;
 	}
 
 	/// <summary>
-	/// Re-enables Update; a zero or negative value ends on the next frame.
+	/// Enables Update; a zero or negative value ends on the next frame.
 	/// </summary>
 	public void StartCount(long seconds) {
 		this.second = seconds;
+		this.started = true;
 		this.enabled = true;
 	}
 

@@ -3,7 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Hit-tests the Graphic's rectangle against the pointer each frame and sends
-/// OnTouchBegin/OnTouchEnd to this GameObject.
+/// OnTouchBegin/OnTouchEnd to this GameObject. The mouse is read only while no finger touches, as
+/// a phone reports a touch as the mouse too.
 /// </summary>
 public class ForceRaycast : MonoBehaviour {
 	private Graphic graphic;
@@ -13,12 +14,12 @@ public class ForceRaycast : MonoBehaviour {
 	}
 	
 	private void Update() {
-		if(Input.GetMouseButtonDown(0)) {
+		if(Input.touchCount == 0 && Input.GetMouseButtonDown(0)) {
 			Vector3 vec = Input.mousePosition;
 			if(this.isHit(vec.x, vec.y)) {
 				gameObject.SendMessage("OnTouchBegin", SendMessageOptions.DontRequireReceiver);
 			}
-		} else if(Input.GetMouseButtonUp(0)) {
+		} else if(Input.touchCount == 0 && Input.GetMouseButtonUp(0)) {
 			Vector3 vec = Input.mousePosition;
 			if(this.isHit(vec.x, vec.y)) {
 				gameObject.SendMessage("OnTouchEnd", SendMessageOptions.DontRequireReceiver);

@@ -124,12 +124,12 @@ public class HighlightMask : Image, ICanvasRaycastFilter
     }
 
     /// <summary>
-    /// Expects mask to be set. Inside the hole, the hole image's raycastTarget decides the hit;
-    /// everywhere else, the overlay's own setting does.
+    /// Inside the hole, the hole image's raycastTarget decides the hit; everywhere else, and when
+    /// there is no hole, the overlay's own setting does.
     /// </summary>
     public override bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
     {
-        if (RectTransformUtility.RectangleContainsScreenPoint(this.mask.rectTransform, sp, eventCamera))
+        if (this.mask != null && RectTransformUtility.RectangleContainsScreenPoint(this.mask.rectTransform, sp, eventCamera))
             return mask.raycastTarget;
         return this.raycastTarget;
     }
@@ -188,6 +188,7 @@ public class HighlightMask : Image, ICanvasRaycastFilter
         }
         else
         {
+            this.mask = null;
             this.clip.SetTransform(null);
             this.sprite = null;
         }

@@ -18,9 +18,11 @@ public class PhysicalImage : Image {
         Debug.LogWarning("eventCamera: " + eventCamera);
 
         if(this.raycastTarget) {
-            // Needs a Collider2D on the object and a camera; the screen point is turned into world
-            // space before the test.
-            return this.polygon.OverlapPoint(eventCamera.ScreenToWorldPoint(screenPoint));
+            // Needs a Collider2D on the object. The screen point is turned into the world point on
+            // the image's plane, with no camera for an overlay canvas.
+            Vector3 world;
+            RectTransformUtility.ScreenPointToWorldPointInRectangle(this.rectTransform, screenPoint, eventCamera, out world);
+            return this.polygon.OverlapPoint(world);
         }
 
         return false;

@@ -166,10 +166,9 @@ public class ScreenMonitor : SingletonBehaviour<ScreenMonitor> {
 				// at scale 2 gives (1080-540)/2 = 270.
 				view.transform.localPosition = new Vector2((touch.position.x - UICanvas.Width * 0.5f) / scale, (touch.position.y - UICanvas.Height * 0.5f) / scale);
 			}
-		}
-		// The mouse path runs as well as the touch path, so on devices that report both, one tap
-		// can spawn two rings.
-		if (Input.GetMouseButtonUp(0)) {
+		} else if (Input.GetMouseButtonUp(0)) {
+			// The mouse is read only without a touch, so a tap that is also reported as the mouse
+			// spawns one ring.
 			var view = UIRoot.Root.AddView("UI/Ring", Vector3.zero, Vector3.zero, Quaternion.identity) as UIView;
 			var scale = UICanvas.scaleFactor;
 			view.transform.localPosition = new Vector3((Input.mousePosition.x - UICanvas.Width * 0.5f) / scale, (Input.mousePosition.y - UICanvas.Height * 0.5f) / scale, 0);

@@ -116,7 +116,7 @@ public class UICatchItem : UIView {
 			icon.sprite = Sprite.Create(texture, new Rect(0,0,texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			icon.type = Image.Type.Simple;
 			icon.color = Color.white;
-			Vector2 size = icon.rectTransform.rect.size;
+			Vector2 size = initSize;
 			if (navigator == null) {
 				// Fit inside the icon rect without enlarging: a 400x200 texture in a 100x100 rect
 				// gives scale 0.25, so 100x50.

@@ -21,8 +21,7 @@ public class UIItemDetail : UIView
     }
 
     /// <summary>
-    /// The close listener is added on every call, so each SetInfo stacks another Hide handler on
-    /// the button.
+    /// The close button keeps one Hide listener however often SetInfo is called.
     /// </summary>
     public void SetInfo(string material, string length, string width, string desc)
     {
@@ -32,6 +31,7 @@ public class UIItemDetail : UIView
         this.width.text = string.Format("宽：{0}", width);
         this.desc.text = desc;
 
+        close.onClick.RemoveListener(Hide);
         close.onClick.AddListener(Hide);
     }
 

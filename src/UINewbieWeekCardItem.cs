@@ -70,6 +70,9 @@ public class UINewbieWeekCardItem : UIView
         }
         else if (current)
         {
+            // An item set up before as another day can be checked in again.
+            GetComponent<ExtButton>().enabled = true;
+            GetComponent<ExtButton>().interactable = true;
             background.sprite = sprites[1];
             background.color = new Color(1, 1, 1, 1.0f);
             day.color = new Color(226.0f / 255, 66.0f / 255, 66.0f / 255, 1.0f);
@@ -86,8 +89,8 @@ public class UINewbieWeekCardItem : UIView
             gain.color = new Color(1, 1, 1, 1.0f);
         }
 
-        // A listener is added on every SetInfo call, so calling it again for the same card makes
-        // one click raise onCheckin more than once.
+        // One listener however often SetInfo is called for the same card.
+        btn.onClick.RemoveListener(CheckinClick);
         btn.onClick.AddListener(CheckinClick);
     }
 
@@ -113,6 +116,8 @@ public class UINewbieWeekCardItem : UIView
         }
         else if (current)
         {
+            GetComponent<ExtButton>().enabled = true;
+            GetComponent<ExtButton>().interactable = true;
             background.sprite = sprites[1];
             background.color = new Color(1, 1, 1, 1.0f);
             icon.color = new Color(1, 1, 1, 1.0f);
@@ -127,6 +132,7 @@ public class UINewbieWeekCardItem : UIView
             icon.color = new Color(1, 1, 1, 0.5f);
         }
 
+        btn.onClick.RemoveListener(CheckinClick);
         btn.onClick.AddListener(CheckinClick);
     }
 

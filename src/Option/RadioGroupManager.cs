@@ -51,7 +51,7 @@ namespace Option
             /// </summary>
             void onOptionSelected(RadioButton btn)
             {
-                if (btn == selected)
+                if (btn != null && btn == selected)
                 {
                     if (btn.onShiftOption())
                     {

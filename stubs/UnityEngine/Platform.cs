@@ -148,6 +148,12 @@ namespace UnityEngine
         {
             touches.Clear();
             if (pending.Count > 0) touches.AddRange(pending.Dequeue());
+            // As a phone does by default (simulateMouseWithTouches), the first touch is also mouse
+            // button 0: down as it begins, up as it ends, the pointer where it is.
+            if (touches.Count == 0) return;
+            mousePosition = touches[0].position;
+            if (touches[0].phase == TouchPhase.Began) { mouseDown.Add(0); mouseHeld.Add(0); }
+            if (touches[0].phase == TouchPhase.Ended) { mouseUp.Add(0); mouseHeld.Remove(0); }
         }
 
         internal static void EndFrame()

@@ -177,6 +177,11 @@ public class LobbyJobTests
             banner.SetImage(4, null);
             game.Click("Banner/strip/current");
             Assert.Contains("http://www.clawgame.example/event.html", Application.OpenedUrls);
+            // A finger's tap, which the phone also reports as the mouse, opens it once.
+            Application.OpenedUrls.Clear();
+            Player.Execute("tap 540 1600");
+            Engine.Run(0.2f);
+            Assert.Single(Application.OpenedUrls);
             banner.SetImage(5, null);
             game.Click("Banner/strip/current");
             Assert.Null(Player.Find("U_Help"));

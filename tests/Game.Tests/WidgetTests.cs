@@ -74,5 +74,11 @@ public class WidgetTests
         Player.Click(a.gameObject);
         Assert.False(s.Selected);
         Assert.Equal("up", s.Option);
+
+        // An option no button has clears the selection, also when nothing is selected any more.
+        Singleton<RadioGroupManager>.getInstance().SelectOption(71, "none");
+        Singleton<RadioGroupManager>.getInstance().SelectOption(71, "none");
+        Assert.False(a.Selected);
+        Assert.Equal(new[] { "a", "b", "up", "down", "up", "a", null, null }, heard);
     }
 }
