@@ -9,10 +9,10 @@ public class EventJobTests
 {
     static readonly string[] Reels = { "left", "middle", "right" };
 
-    /// <summary>Sets the server up, logs on and closes the hot-machine promo; the check-in dialog follows.</summary>
-    static Game Lobby(Action<GameServer> setup = null)
+    /// <summary>Sets the server up (on a seed file, if given), logs on and closes the hot-machine promo; the check-in dialog follows.</summary>
+    static Game Lobby(Action<GameServer> setup = null, string seed = null)
     {
-        Game game = new Game();
+        Game game = new Game(seed == null ? null : (Action<GameServer>)(s => s.Settings.seed = seed));
         if (setup != null) setup(game.Server);
         game.LogOn();
         game.Click("U_AdvDialog/close");
@@ -157,10 +157,7 @@ public class EventJobTests
     /// <summary>Logs on to a server whose seed the change makes, and opens the lottery.</summary>
     static Game Lottery(Action<System.Text.Json.Nodes.JsonObject> change, long next)
     {
-        Game game = new Game(s => s.Settings.seed = Stage.Seed(change));
-        game.Server.NextLottery = next;
-        game.LogOn();
-        game.Click("U_AdvDialog/close");
+        Game game = Lobby(s => s.NextLottery = next, Stage.Seed(change));
         game.Click("U_CheckinDialog/close");
         game.Click("Buttons/welfare");
         return game;
