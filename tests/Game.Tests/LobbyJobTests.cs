@@ -145,6 +145,14 @@ public class LobbyJobTests
         }
     }
 
+    /// <summary>The strip slides every 5 s and a tap during a slide opens nothing: this waits until
+    /// a slide has just ended (next is shown only while one runs), so the next 5 s are calm.</summary>
+    static void BetweenSlides()
+    {
+        Assert.True(Engine.RunUntil(() => Player.Find("Banner/strip/next") != null, 7f));
+        Assert.True(Engine.RunUntil(() => Player.Find("Banner/strip/next") == null, 2f));
+    }
+
     [Fact]
     public void ABannerOpensWhatItsStatusSays()
     {
@@ -153,12 +161,13 @@ public class LobbyJobTests
             game.LogOn();
             BannerItem banner = Player.Find("Banner/strip/current").GetComponent<BannerItem>();
             Assert.True(Engine.RunUntil(() => banner.GetComponent<Image>().sprite != null, 3f));
+            BetweenSlides();
             banner.SetImage(0, null);
             game.Click("Banner/strip/current");
             Assert.True(game.Wait("U_Help"));
             Assert.Null(Player.Find("U_Help/invite"));
             game.Click("U_Help/close");
-            Engine.Run(0.1f);
+            BetweenSlides();
             banner.SetImage(3, null);
             game.Click("Banner/strip/current");
             Assert.NotNull(Player.Find("U_Help/invite"));
@@ -166,6 +175,7 @@ public class LobbyJobTests
             for (int visit = 0; visit < 2; visit++)
             {
                 banner = Player.Find("Banner/strip/current").GetComponent<BannerItem>();
+                BetweenSlides();
                 banner.SetImage(2, null);
                 game.Click("Banner/strip/current");
                 game.Click("U_Lottery/close");
@@ -174,6 +184,7 @@ public class LobbyJobTests
             }
             Assert.Single(UIRoot.Root.GetComponentsInChildren<Shop>());
             banner = Player.Find("Banner/strip/current").GetComponent<BannerItem>();
+            BetweenSlides();
             banner.SetImage(4, null);
             game.Click("Banner/strip/current");
             Assert.Contains("http://www.clawgame.example/event.html", Application.OpenedUrls);
@@ -182,6 +193,7 @@ public class LobbyJobTests
             Player.Execute("tap 540 1600");
             Engine.Run(0.2f);
             Assert.Single(Application.OpenedUrls);
+            BetweenSlides();
             banner.SetImage(5, null);
             game.Click("Banner/strip/current");
             Assert.Null(Player.Find("U_Help"));
