@@ -1,4 +1,4 @@
-// Stand-in for the clipboard plug-in's interface (its boards are in src/UltiClipboard.cs).
+// Stand-in for the clipboard plug-in's interface (its boards are in src/UniClipboard.cs).
 namespace jp.ne.donuts.uniclipboard
 {
     public interface IBoard
