@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Applies the base status image only while the portrait level is at its default, so other detail
+/// Applies the base status image only at the SMALL portrait level, so other detail
 /// levels keep their own look.
 /// </summary>
 [RequireComponent(typeof(LodPortrait))]
@@ -29,9 +29,9 @@ public class SmallMultiStatusImagePortrait : LodMultiStatusImage
 
     protected override void onOrientationChanged()
     {
-        // Skips the re-layout at any non-default level; the subscription stays active so a later
+        // Skips the re-layout at any other level; the subscription stays active so a later
         // rotation can still apply it.
-        if (lod.Level == ElvoLiaPortrait.DefaultLevel)
+        if (lod.Level == LodLayout.LOD.SMALL)
         {
             base.onOrientationChanged();
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Landscape layout that only takes effect at the default landscape level; the fixed size is used
+/// Landscape layout that only takes effect at the SMALL landscape level; the fixed size is used
 /// on axes whose anchors are collapsed.
 /// </summary>
 [RequireComponent(typeof(LodLandscape))]
@@ -35,8 +35,8 @@ public class SmallRectTransformLandscape : RectTransformLayout
 
     protected override void onOrientationChanged()
     {
-        // Non-default levels leave the rect untouched, keeping whatever layout that level set.
-        if (lod.Level == ElvoLiaLandscape.DefaultLevel)
+        // Other levels leave the rect untouched, keeping whatever layout that level set.
+        if (lod.Level == LodLayout.LOD.SMALL)
         {
             base.onOrientationChanged();
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Portrait layout that only takes effect at the default portrait level; the fixed size is used on
+/// Portrait layout that only takes effect at the SMALL portrait level; the fixed size is used on
 /// axes whose anchors are collapsed.
 /// </summary>
 [RequireComponent(typeof(LodPortrait))]
@@ -35,8 +35,8 @@ public class SmallRectTransformPortrait : RectTransformLayout
 
     protected override void onOrientationChanged()
     {
-        // Non-default levels leave the rect untouched, keeping whatever layout that level set.
-        if (lod.Level == ElvoLiaPortrait.DefaultLevel)
+        // Other levels leave the rect untouched, keeping whatever layout that level set.
+        if (lod.Level == LodLayout.LOD.SMALL)
         {
             base.onOrientationChanged();
         }
