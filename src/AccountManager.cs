@@ -178,22 +178,22 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
         // Platform codes run from 1 (guest) to 6. Any other value does nothing, and the callback
         // is never called.
         switch(platform) {
-            case 1:
+            case NorvelinSDK.GUEST:
             GuestLogin(id, callback);
             break;
-            case 2:
+            case NorvelinSDK.NORVELIN:
             NorvelinLogin(id, token, callback);
             break;
-            case 3:
+            case NorvelinSDK.WECHAT:
             WechatLogin(id, token, callback);
             break;
-            case 4:
+            case NorvelinSDK.QQ:
             QQLogin(id, token, callback);
             break;
-            case 5:
+            case NorvelinSDK.WEIBO:
             WeiboLogin(id, token, callback);
             break;
-            case 6:
+            case NorvelinSDK.ALI:
             AliLogin(id, token, callback);
             break;
         }
@@ -201,19 +201,19 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
 
     public void Bind(Int32 platform, String id, String token, Action<Int32> callback) {
         switch (platform) {
-            case 2:
+            case NorvelinSDK.NORVELIN:
             NorvelinBind(id, token, callback);
             break;
-            case 3:
+            case NorvelinSDK.WECHAT:
             WechatBind(id, token, callback);
             break;
-            case 4:
+            case NorvelinSDK.QQ:
             QQBind(id, token, callback);
             break;
-            case 5:
+            case NorvelinSDK.WEIBO:
             WeiboBind(id, token, callback);
             break;
-            case 6:
+            case NorvelinSDK.ALI:
             AliBind(id, token, callback);
             break;
             // Guest (1) and unknown codes cannot be bound and report 502, the same code used for a
@@ -257,9 +257,9 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
                 // A guest account that already has linked ids is marked as bound to those
                 // platforms.
                 if (!String.IsNullOrEmpty(result.xyid))
-                    platforms.Add(2);
+                    platforms.Add(NorvelinSDK.NORVELIN);
                 if (!String.IsNullOrEmpty(result.wxid))
-                    platforms.Add(3);
+                    platforms.Add(NorvelinSDK.WECHAT);
                 // The session token is kept for the later game-server login in LoginServer.
                 this.token = result.token;
                 chargeTime = result.chargeTime;
@@ -313,8 +313,8 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
         SingletonBehaviour<HttpRequest>.getInstance().Request<HttpMessage.BindNorvelinResult>(req, (bind) => {
             if (bind.errcode == 0) {
                 nickname = bind.nickname;
-                platform = 2;
-                platforms.Add(2);
+                platform = NorvelinSDK.NORVELIN;
+                platforms.Add(NorvelinSDK.NORVELIN);
                 onNameUpdate();
                 account.Save(Path, "account.txt");
             }
@@ -329,10 +329,10 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
         SingletonBehaviour<HttpRequest>.getInstance().Request<HttpMessage.NorvelinLoginResult>(req, (result) => {
             if (result.errcode == 0) {
                 accountId = result.guestno;
-                platform = 2;
+                platform = NorvelinSDK.NORVELIN;
                 // platforms is a list, so logging in again without Logout adds the same code a
                 // second time.
-                platforms.Add(2);
+                platforms.Add(NorvelinSDK.NORVELIN);
                 onUserIDUpdate();
                 nickname = result.name;
                 onNameUpdate();
@@ -357,8 +357,8 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
         SingletonBehaviour<HttpRequest>.getInstance().Request<HttpMessage.WechatLoginResult>(req, (result) => {
             if (result.errcode == 0) {
                 accountId = result.guestno;
-                platform = 3;
-                platforms.Add(3);
+                platform = NorvelinSDK.WECHAT;
+                platforms.Add(NorvelinSDK.WECHAT);
                 onUserIDUpdate();
                 nickname = result.name;
                 onNameUpdate();
@@ -380,8 +380,8 @@ public partial class AccountManager : SingletonBehaviour<AccountManager> {
         SingletonBehaviour<HttpRequest>.getInstance().Request<HttpMessage.WechatBindResult>(req, (result) => {
             if (result.errcode == 0) {
                 nickname = result.nickname;
-                platform = 3;
-                platforms.Add(3);
+                platform = NorvelinSDK.WECHAT;
+                platforms.Add(NorvelinSDK.WECHAT);
                 onNameUpdate();
                 account.Save(Path, "account.txt");
             }

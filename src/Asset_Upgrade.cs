@@ -69,9 +69,8 @@ public class Asset_Upgrade : MonoBehaviour {
 		StartCoroutine (DownloadFile (list.Dequeue ()));
 	}
 
-	IEnumerator DownloadFile (string fileName)
+	IEnumerator DownloadFile (string url)
 	{
-        string url = fileName;
 		using (WWW www = new WWW (url)) {
             _www = www;
 			yield return www;

@@ -50,9 +50,9 @@ public abstract class SDKRequestPack
         {
             Dictionary<string, object> ret = new Dictionary<string, object>();
             string data = Pack();
-            string unescrypt = AESCoder.AESEncrypt(data, SingletonBehaviour<NorvelinSDK>.getInstance().Key);
+            string encrypted = AESCoder.AESEncrypt(data, SingletonBehaviour<NorvelinSDK>.getInstance().Key);
             ret.Add("gameid", SingletonBehaviour<GameManager>.getInstance().GameId);
-            ret.Add("data", unescrypt);
+            ret.Add("data", encrypted);
             return ret;
         }
     }

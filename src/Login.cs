@@ -174,7 +174,7 @@ public class Login : UIView
             loading.gameObject.SetActive(true);
             onLogin(loadStart, loadEnd);
         }
-        else if (result.result == -16)
+        else if (result.result == (int)HttpCode.IN_MAINTENANCE)
         {
             MessageDialog.Show(
                 "友情提示",
@@ -188,7 +188,7 @@ public class Login : UIView
                 MessageDialog.DialogStyle.Confirm
             );
         }
-        else if (result.result == -17)
+        else if (result.result == (int)HttpCode.VERSION_EXCEED)
         {
             MessageDialog.Show(
                 "APP版本过低",

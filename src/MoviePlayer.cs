@@ -362,7 +362,7 @@ public class MoviePlayer : UIView
 		{
 			shareItem = texture;
 		}
-		icon.sprite = Sprite.Create(shareItem, new Rect(0f, 0f, (float)shareItem.width, (float)shareItem.height), Vector2.zero);
+		icon.sprite = Sprite.Create(shareItem, new Rect(0f, 0f, shareItem.width, shareItem.height), Vector2.zero);
 		icon.type = Image.Type.Simple;
 		Vector2 boardSize = icon.rectTransform.rect.size;
 		// Scale fits the texture inside the icon rect, clamped to 1 so it never enlarges past

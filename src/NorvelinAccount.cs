@@ -250,25 +250,25 @@ public class NorvelinAccount : UIView
         {
             switch (data.platform)
             {
-                case 1:
+                case NorvelinSDK.GUEST:
                     if (useGuest)
                       onGuestEntry();
                     else
                       entry.Show(useGuest);
                     break;
-                case 2:
+                case NorvelinSDK.NORVELIN:
                     onNorveLinEntry();
                     break;
-                case 4:
+                case NorvelinSDK.QQ:
                     onQQEntry();
                     break;
-                case 3:
+                case NorvelinSDK.WECHAT:
                     onWechatEntry();
                     break;
-                case 5:
+                case NorvelinSDK.WEIBO:
                     onWeiboEntry();
                     break;
-                case 6:
+                case NorvelinSDK.ALI:
                     onAliEntry();
                     break;
                 default:
@@ -298,7 +298,7 @@ public class NorvelinAccount : UIView
         data.mobilePhone = mobilePhone;
         data.passwd = passwd;
         data.autoLogin = autoLogin;
-        data.platform = 2;
+        data.platform = NorvelinSDK.NORVELIN;
         data.Save(Path, "sdk.cache");
         HttpRequest.getInstance().Request<ElnoNor.LogonResult>(req, result =>
         {
@@ -316,7 +316,7 @@ public class NorvelinAccount : UIView
             resp.result = "success";
             resp.id = NorvelinSDK.getInstance().DeviceID;
             resp.token = result.response.token;
-            resp.platform = 2;
+            resp.platform = NorvelinSDK.NORVELIN;
             onResponse(LitJson.JsonMapper.ToJson(resp));
             RemoveView();
         }
@@ -391,12 +391,12 @@ public class NorvelinAccount : UIView
     void onGuestEntry()
     {
         data.autoLogin = true;
-        data.platform = 1;
+        data.platform = NorvelinSDK.GUEST;
         data.Save(Path, "sdk.cache");
         ElnoNor.AuthResult resp = new ElnoNor.AuthResult();
         resp.result = "success";
         resp.id = NorvelinSDK.getInstance().DeviceID;
-        resp.platform = 1;
+        resp.platform = NorvelinSDK.GUEST;
         onResponse(LitJson.JsonMapper.ToJson(resp));
         RemoveView();
     }
@@ -432,7 +432,7 @@ public class NorvelinAccount : UIView
                 resp.result = "success";
                 resp.id = NorvelinSDK.getInstance().DeviceID;
                 resp.token = result.response.token;
-                resp.platform = 2;
+                resp.platform = NorvelinSDK.NORVELIN;
                 onResponse(LitJson.JsonMapper.ToJson(resp));
                 RemoveView();
             }
@@ -470,7 +470,7 @@ public class NorvelinAccount : UIView
                         resp.result = "success";
                         resp.id = NorvelinSDK.getInstance().DeviceID;
                         resp.token = result.response.token;
-                        resp.platform = 2;
+                        resp.platform = NorvelinSDK.NORVELIN;
                         onResponse(LitJson.JsonMapper.ToJson(resp));
                         RemoveView();
                     }

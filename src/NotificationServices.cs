@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Android;
 using LitJson;
-using Android;
 using System.Collections;
 
 public class NotificationServices: SingletonBehaviour<NotificationServices> {

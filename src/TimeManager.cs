@@ -27,7 +27,6 @@ public class TimeManager : SingletonBehaviour<TimeManager> {
 	/// Positive when the stamp lies after the current server time.
 	/// </summary>
 	public TimeSpan getDelta(DateTime stamp) {
-		TimeSpan ts = stamp - current;
-		return ts;
+		return stamp - current;
 	}
 }
