@@ -185,12 +185,12 @@ public class ServerList : SingletonBehaviour<ServerList>
     private List<ServerInfo> svrs = new List<ServerInfo>();
 
 	/// <summary>
-	/// The DEFAUL.
+	/// An empty server, given for an index out of range.
 	/// </summary>
     private static readonly ServerInfo DEFAULT = new ServerInfo();
 
     /// <summary>
-    /// The m_curruent svr identifier.
+    /// The index of the current server in svrs.
     /// </summary>
     int currentSvrId = 0;
 
