@@ -82,12 +82,12 @@ public class AccumulateManager : SingletonBehaviour<AccumulateManager>, IDataMan
     }
 
     public List<AccumulateItem> GetItems(Comparison<AccumulateItem> comparison) {
-        List<AccumulateItem> coins = new List<AccumulateItem>();
+        List<AccumulateItem> list = new List<AccumulateItem>();
         foreach (var pair in items) {
-            coins.Add(pair.Value);
+            list.Add(pair.Value);
         }
-        coins.Sort(comparison);
-        return coins;
+        list.Sort(comparison);
+        return list;
     }
 
     protected override void Awake() {

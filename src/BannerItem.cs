@@ -63,7 +63,7 @@ public class BannerItem : MonoBehaviour {
 			Status status = (Status)statuses[id];
 			switch(status) {
 				case BannerItem.Status.PAY:
-					PayDialog dlg = UIRoot.Root.AddView<PayDialog>("UI/U_PayDialog", Vector3.zero, Vector3.one, Quaternion.identity);
+					UIRoot.Root.AddView<PayDialog>("UI/U_PayDialog", Vector3.zero, Vector3.one, Quaternion.identity);
 					break;
 
 				case BannerItem.Status.LOTTERY:

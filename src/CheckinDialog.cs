@@ -37,7 +37,7 @@ public class CheckinDialog : FadeDialog
 			{
 				long itemid = bonus.item_id;
 				// Item ids 1 to 3 choose a sprite by type; any other id uses sprites[2].
-				if (itemid >= 1L && itemid <= 3L)
+				if (itemid >= ItemManager.MONEY && itemid <= ItemManager.POINT)
 				{
 					switch (itemid - 1L) {
 					case 0:	{ // 金币
@@ -99,7 +99,7 @@ public class CheckinDialog : FadeDialog
 				if (money > 0)
 				{
 					bonus.Add(ItemManager.MONEY, money);
-					Umeng.GA.Bonus((double)money, Umeng.GA.BonusSource.签到);
+					Umeng.GA.Bonus(money, Umeng.GA.BonusSource.签到);
 				}
 				AccountManager.getInstance().UpdateMoney(result.money);
 			}
@@ -125,8 +125,8 @@ public class CheckinDialog : FadeDialog
 			}
 			if (result.itemid > 0)
 			{
-				bonus.Add(result.itemid, (int)result.count);
-				CartManager.getInstance().AddItem(result.no, result.itemid, (int)result.count);
+				bonus.Add(result.itemid, result.count);
+				CartManager.getInstance().AddItem(result.no, result.itemid, result.count);
 			}
 			if (bonus.Count > 0)
 			{

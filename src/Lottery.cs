@@ -406,11 +406,11 @@ public class Lottery : UIView
                 StartCoroutine(onLotteryBonus());
 
                 Item item = null;
-                foreach (var pair in items)
+                foreach (var candidate in items)
                 {
-                    if (pair.id == lottery.id)
+                    if (candidate.id == lottery.id)
                     {
-                        item = pair;
+                        item = candidate;
                         break;
                     }
                 }
@@ -535,11 +535,11 @@ public class Lottery : UIView
         Item choose = null;
         if (id != 0)
         {
-            foreach (var pair in items)
+            foreach (var candidate in items)
             {
-                if (pair.id == id)
+                if (candidate.id == id)
                 {
-                    choose = pair;
+                    choose = candidate;
                     break;
                 }
             }

@@ -128,7 +128,7 @@ public class Mail : UIView
 	{
 		if (result.result == (int)ERROR.SUCC)
 		{
-			Dictionary<long, int> dictionary = new Dictionary<long, int>();
+			Dictionary<long, int> bonus = new Dictionary<long, int>();
 			read.image.sprite = opened;
 			read.enabled = false;
 			if (result.money >= 0)
@@ -136,45 +136,44 @@ public class Mail : UIView
 				// The reply holds the new totals, not the gain; e.g. money 150 against a local 100
 				// reports a bonus of 50. A negative total means the field is absent and is
 				// skipped.
-				int num = result.money - SingletonBehaviour<AccountManager>.getInstance().Money;
-				if (num > 0)
+				int money = result.money - SingletonBehaviour<AccountManager>.getInstance().Money;
+				if (money > 0)
 				{
-					dictionary.Add(ItemManager.MONEY, num);
-					Umeng.GA.Bonus(num, Umeng.GA.BonusSource.邮件);
+					bonus.Add(ItemManager.MONEY, money);
+					Umeng.GA.Bonus(money, Umeng.GA.BonusSource.邮件);
 				}
 				SingletonBehaviour<AccountManager>.getInstance().UpdateMoney(result.money);
 			}
 			if (result.free >= 0)
 			{
-				int num2 = result.free - SingletonBehaviour<AccountManager>.getInstance().Ticket;
-				if (num2 > 0)
+				int free = result.free - SingletonBehaviour<AccountManager>.getInstance().Ticket;
+				if (free > 0)
 				{
-					dictionary.Add(ItemManager.TICKET, num2);
-					Umeng.GA.Bonus(ItemManager.TICKET.ToString(), num2, 0.0, Umeng.GA.BonusSource.邮件);
+					bonus.Add(ItemManager.TICKET, free);
+					Umeng.GA.Bonus(ItemManager.TICKET.ToString(), free, 0.0, Umeng.GA.BonusSource.邮件);
 				}
 				SingletonBehaviour<AccountManager>.getInstance().UpdateFreeTime(result.free);
 			}
 			if (result.itemid != null)
 			{
 				// Each listed item id is one unit; duplicates in the list add up in the
-				// dictionary.
-				foreach (long val in result.itemid)
+				// bonus.
+				foreach (long itemid in result.itemid)
 				{
-					long num3 = val;
-					if (dictionary.ContainsKey(num3))
+					if (bonus.ContainsKey(itemid))
 					{
-						dictionary[num3]++;
+						bonus[itemid]++;
 					}
 					else
 					{
-						dictionary.Add(num3, 1);
+						bonus.Add(itemid, 1);
 					}
-					Umeng.GA.Bonus(num3.ToString(), 1, 0.0, Umeng.GA.BonusSource.邮件);
+					Umeng.GA.Bonus(itemid.ToString(), 1, 0.0, Umeng.GA.BonusSource.邮件);
 				}
 			}
-			if (dictionary.Count > 0)
+			if (bonus.Count > 0)
 			{
-				BonusDialog.Show("恭喜获得", dictionary, new Color(0.4f, 0.4f, 0.4f, 0.4f), null);
+				BonusDialog.Show("恭喜获得", bonus, new Color(0.4f, 0.4f, 0.4f, 0.4f), null);
 			}
 		}
 	}

@@ -118,10 +118,10 @@ public class Playing : UIView
 		GameObject template = SingletonBehaviour<PrefabsManager>.getInstance().Load("UI/U_CatchLine");
 		for (int i = 0; i < logList.Count; i++)
         {
-            UICatchItem shopItem = content.AddView<UICatchItem>(template, Vector3.zero, Vector3.one, Quaternion.identity);
+            UICatchItem item = content.AddView<UICatchItem>(template, Vector3.zero, Vector3.one, Quaternion.identity);
             // With the "as" cast, an entry that is not a DeviceCatchData is passed as null.
-            shopItem.SetInfo(logList[i] as DeviceCatchData, false);
-			shopItem.gameObject.SetActive(true);
+            item.SetInfo(logList[i] as DeviceCatchData, false);
+			item.gameObject.SetActive(true);
 		}
 	}
 
@@ -178,20 +178,17 @@ public class Playing : UIView
 
 	/// <summary>
 	/// On success (0), stores the server's free-play count and money, then begins a session. A
-	/// result of -14 leads to watching instead, and any other code exits to the shop.
+	/// result of IN_PLAY leads to watching instead, and any other code exits to the shop.
 	/// </summary>
 	private void OnRecvUseGameDevice(TcpMessage.RecvUseGameDevice result)
 	{
 		if (result.result == 0)
 		{
-			int direction = result.free - SingletonBehaviour<AccountManager>.getInstance().Ticket;
 			SingletonBehaviour<AccountManager>.getInstance().UpdateFreeTime(result.free);
-			int direction1 = result.money - SingletonBehaviour<AccountManager>.getInstance().Money;
-
 			SingletonBehaviour<AccountManager>.getInstance().UpdateMoney(result.money);
 			PlayGame();
 		}
-		else if (result.result == -14)
+		else if (result.result == (int)HttpCode.IN_PLAY)
 		{
 			//金币和免费次数都没有时可观看视频
 			MessageDialog.Show("友情提示", ErrorMessage.GetContext(result.result), new Color(.4f, .4f, .4f, .4f), () =>
@@ -373,7 +370,7 @@ public class Playing : UIView
 		};
 		SingletonBehaviour<TcpRequest>.getInstance().Send(req);
 		video.Close();
-		UIView view = UIRoot.Root.AddView("UI/U_Watching", Vector3.zero, Vector3.one, Quaternion.identity);
+		UIRoot.Root.AddView("UI/U_Watching", Vector3.zero, Vector3.one, Quaternion.identity);
 		RemoveView();
 
 	}
@@ -419,9 +416,9 @@ public class Playing : UIView
 			if (sprite != startTimeImage.sprite)
 			{
 				startTimeImage.sprite = sprite;
-				Animation amin = startTimeImage.GetComponent<Animation>();
-				amin.Stop();
-				amin.Play();
+				Animation anim = startTimeImage.GetComponent<Animation>();
+				anim.Stop();
+				anim.Play();
 			}
 		}
 	}

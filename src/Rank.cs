@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Leaderboard with two periods (currType) and two categories (currentType). Data is looked up by
+/// Leaderboard with two periods (currType) and two categories (currRankType). Data is looked up by
 /// the key category + period * 2, which gives keys 0 to 3.
 /// </summary>
 public class Rank : UIView
@@ -45,7 +45,7 @@ public class Rank : UIView
 	/// <summary>
 	/// This starts at -1 so the first SetRankType(0) call is not skipped.
 	/// </summary>
-	int currentType = -1;
+	int currRankType = -1;
 
 	protected override void onCreate()
 	{
@@ -112,17 +112,17 @@ public class Rank : UIView
 		typeSelected.transform.rotation = type == 1 ? Quaternion.Euler(0, 180, 0) : Quaternion.Euler(0, 0, 0);
 		// Resetting this to -1 forces SetRankType to rebuild the list for the new category, even
 		// if the period is unchanged.
-		currentType = -1;
+		currRankType = -1;
 		SetRankType(0);
 	}
 
 	void SetRankType(int type)
 	{
-		if (currentType == type)
+		if (currRankType == type)
 		{
 			return;
 		}
-		currentType = type;
+		currRankType = type;
 		content.RemoveChildren();
 		int rankNumber = 0;
 		// For example, category 0 (consumption) with period 1 (weekly) reads key 2.
@@ -140,8 +140,8 @@ public class Rank : UIView
 		for (int i = 0; i < datas.Count; i++)
 		{
 			RankData data = datas[i];
-			UIRankItem shopItem = content.AddView<UIRankItem>(template, Vector3.zero, Vector3.one, Quaternion.identity);
-			shopItem.SetInfo(i + 1, data, type);
+			UIRankItem item = content.AddView<UIRankItem>(template, Vector3.zero, Vector3.one, Quaternion.identity);
+			item.SetInfo(i + 1, data, type);
 			// rankNumber keeps the last matching row. If there is no match, "/" is shown.
 			if (data.guestno == SingletonBehaviour<AccountManager>.getInstance().AccountID)
 			{
@@ -153,7 +153,7 @@ public class Rank : UIView
 		point.text = string.Format("{0}", SingletonBehaviour<RankManager>.getInstance().SelfRank(type + currType * 2));
 		// The help button is only available for category 0, and the tip is always closed after a
 		// switch.
-		helpButton.gameObject.SetActive(currentType == 0);
+		helpButton.gameObject.SetActive(currRankType == 0);
 		tip.gameObject.SetActive(false);
 	}
 

@@ -526,7 +526,7 @@ public class Shop : UIView
 
     private void ShowMyCard()
     {
-        MyCardDialog dialog = UIRoot.Root.AddView<MyCardDialog>("UI/U_MyCardDialog", new Vector3(0f, 0f, 0f), new Vector3(1f, 1f, 1f), Quaternion.identity);
+        UIRoot.Root.AddView<MyCardDialog>("UI/U_MyCardDialog", new Vector3(0f, 0f, 0f), new Vector3(1f, 1f, 1f), Quaternion.identity);
     }
    
     private void ShowInvite()

@@ -62,13 +62,13 @@ public class UIAccuItem : UIView
 
         // Item ids 1 and 2 show a count beside a currency badge, with the title shifted 20 right
         // to clear it; other ids use the item catalogue name.
-        if (info.item_id == 1L)
+        if (info.item_id == ItemManager.MONEY)
         {
             title.text = string.Format("{0}", info.count);
             title.rectTransform.anchoredPosition = new Vector2(20f, 0f);
             coin.enabled = true;
         }
-        else if (info.item_id == 2L)
+        else if (info.item_id == ItemManager.TICKET)
         {
             title.text = string.Format("{0}", info.count);
             title.rectTransform.anchoredPosition = new Vector2(20f, 0f);

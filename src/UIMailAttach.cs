@@ -21,7 +21,7 @@ public class UIMailAttach : UIView
     /// </summary>
     public void SetInfo(long itemid, int num)
     {
-        if(itemid == 1)
+        if(itemid == ItemManager.MONEY)
         {
             icon.sprite = coin;
             // The loading indicator is destroyed on every path, including an unknown item or a
@@ -34,7 +34,7 @@ public class UIMailAttach : UIView
             icon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, coin.texture.width * scale);
             icon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, coin.texture.height * scale);
         }
-        else if (itemid == 2)
+        else if (itemid == ItemManager.TICKET)
         {
             icon.sprite = ticket;
             GameObject.Destroy(loading);

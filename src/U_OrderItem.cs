@@ -30,8 +30,7 @@ public class UIOrder : UIView
         foreach (KeyValuePair<long, int> item in data.Dolls)
         {
             // Entry layout {prefab, item id, count} must match the casts in onAddItem.
-            object obj = new object[3] { prefab, item.Key, item.Value };
-            src.Add(obj);
+            src.Add(new object[3] { prefab, item.Key, item.Value });
         }
 
         // Without a LoadingTask on this object no items are added at all.

@@ -210,9 +210,9 @@ public class Watching : UIView
 		
 		else if(image.State == MultiStatusImage.Status.BOOK){
 			
-			var request2 = new TcpMessage.OrderDeviceRequest ();
-			request2.no = SingletonBehaviour<GameManager>.getInstance ().CurrentGame.ToString ();
-			SingletonBehaviour<TcpRequest>.getInstance ().Send (request2);
+			var request = new TcpMessage.OrderDeviceRequest ();
+			request.no = SingletonBehaviour<GameManager>.getInstance ().CurrentGame.ToString ();
+			SingletonBehaviour<TcpRequest>.getInstance ().Send (request);
 
 			play.interactable = false;
 
@@ -249,11 +249,7 @@ public class Watching : UIView
 	private void OnRecvUseGameDevice(TcpMessage.RecvUseGameDevice result)
 	{
 		if (result.result == 0) {
-			// freeChange and moneyChange are the difference from the old balances, so they must be
-			// taken before the Update calls, e.g. 5 tickets to 4 gives -1.
-			int freeChange = result.free - SingletonBehaviour<AccountManager>.getInstance ().Ticket;
 			SingletonBehaviour<AccountManager>.getInstance ().UpdateFreeTime (result.free);
-			int moneyChange = result.money - SingletonBehaviour<AccountManager>.getInstance ().Money;
 			SingletonBehaviour<AccountManager>.getInstance ().UpdateMoney (result.money);
 
 			var request = new TcpMessage.StopWatchGameRequest ();
@@ -263,12 +259,11 @@ public class Watching : UIView
 			return;
 		}
 
-		// -14 turns the button into a booking request and enables it again. For any other error
-		// the button stays disabled.
-		if (result.result == -14) {
+		// IN_PLAY turns the button into a booking request and enables it again. For any other
+		// error the button stays disabled.
+		if (result.result == (int)HttpCode.IN_PLAY) {
 			play.interactable = true;
 			image.SetStatus (MultiStatusImage.Status.BOOK);
-			var info = SingletonBehaviour<ShopManager>.getInstance ()[SingletonBehaviour<GameManager>.getInstance ().CurrentGame];
 			MessageDialog.Show ("友情提示", ErrorMessage.GetContext(result.result), new Color (0.4f, 0.4f, 0.4f, 0.4f), null, null, MessageDialog.DialogStyle.Confirm);
 			return;
 		}
