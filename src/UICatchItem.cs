@@ -134,11 +134,11 @@ public class UICatchItem : UIView {
 	}
 	void onNavigator() {
 		// Only device records carry a guest number to open that guest's log.
-		DeviceCatchData data1 = data as DeviceCatchData;
-		if(data1 != null) {
+		DeviceCatchData deviceData = data as DeviceCatchData;
+		if(deviceData != null) {
 			CatchLog log = UIRoot.Root.AddView<CatchLog>("UI/U_CatchLog", Vector3.zero, Vector3.one, Quaternion.identity);
 			log.Move(new Vector2(ScreenMonitor.Width, 0), Vector2.zero, null);
-			log.SetInfo(data1.guestno);
+			log.SetInfo(deviceData.guestno);
 		}
 	}
 	void onView() {

@@ -34,11 +34,11 @@ public class UIGameWin : MonoBehaviour {
 					if(texture != null) {
 						itemIcon.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 						itemIcon.type = Image.Type.Simple;
-						Vector2 size1 = itemIcon.rectTransform.rect.size;
+						Vector2 size = itemIcon.rectTransform.rect.size;
 						// Fit inside the rect without enlarging, keeping aspect.
-						float scale1 = Mathf.Min(Mathf.Clamp01(size1.x / texture.width), Mathf.Clamp01(size1.y / texture.height));
-						itemIcon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, texture.width * scale1); 
-						itemIcon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, texture.height * scale1); 
+						float scale = Mathf.Min(Mathf.Clamp01(size.x / texture.width), Mathf.Clamp01(size.y / texture.height));
+						itemIcon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, texture.width * scale); 
+						itemIcon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, texture.height * scale); 
 					}
 				});
 			} else {
