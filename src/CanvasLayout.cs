@@ -8,7 +8,7 @@ using UnityEngine.UI;
 [RequireComponent(typeof(Canvas))]
 public class CanvasLayout : MonoBehaviour
 {
-    new Canvas canvas;
+    Canvas canvas;
 
     protected virtual Vector2 Size
     {

@@ -41,7 +41,7 @@ public class Gesture : MonoBehaviour {
 			if(touch.phase == TouchPhase.Began) {
 				float factor = UICanvas.scaleFactor;
 
-				this.startPos = (Vector2)touch.position;
+				this.startPos = touch.position;
 
 				Vector3[] vecs = new Vector3[] {Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero};	
 				this.stage.GetWorldCorners(vecs);
@@ -52,7 +52,7 @@ public class Gesture : MonoBehaviour {
 			} else if(touch.phase == TouchPhase.Ended && this.active) {
 				float factor = UICanvas.scaleFactor;
 
-				Vector2 pos = (Vector2)touch.position;
+				Vector2 pos = touch.position;
 
 				Vector3[] vecs = new Vector3[] {Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero};	
 				this.stage.GetWorldCorners(vecs);

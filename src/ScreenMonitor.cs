@@ -84,7 +84,7 @@ public class ScreenMonitor : SingletonBehaviour<ScreenMonitor> {
 		base.Awake();
 
 		orientation = Screen.orientation;
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		width = Screen.width;
 		height = Screen.height;
@@ -159,7 +159,7 @@ public class ScreenMonitor : SingletonBehaviour<ScreenMonitor> {
 		if (Input.touchCount >= 1) {
 			var touch = Input.GetTouch(0);
 			if (touch.phase == TouchPhase.Ended) {
-				var view = UIRoot.Root.AddView("UI/Ring", Vector3.zero, Vector3.zero, Quaternion.identity) as UIView;
+				var view = UIRoot.Root.AddView("UI/Ring", Vector3.zero, Vector3.zero, Quaternion.identity);
 				var scale = UICanvas.scaleFactor;
 				// Converts from screen pixels, with the origin at bottom-left, to canvas-local
 				// units centred on the canvas. For example, a tap at x=1080 on a 1080-wide canvas
@@ -169,7 +169,7 @@ public class ScreenMonitor : SingletonBehaviour<ScreenMonitor> {
 		} else if (Input.GetMouseButtonUp(0)) {
 			// The mouse is read only without a touch, so a tap that is also reported as the mouse
 			// spawns one ring.
-			var view = UIRoot.Root.AddView("UI/Ring", Vector3.zero, Vector3.zero, Quaternion.identity) as UIView;
+			var view = UIRoot.Root.AddView("UI/Ring", Vector3.zero, Vector3.zero, Quaternion.identity);
 			var scale = UICanvas.scaleFactor;
 			view.transform.localPosition = new Vector3((Input.mousePosition.x - UICanvas.Width * 0.5f) / scale, (Input.mousePosition.y - UICanvas.Height * 0.5f) / scale, 0);
 		}

@@ -36,12 +36,12 @@ public class ScrollGrid : UIView {
     protected override void onCreate() {
         base.onCreate();
 
-        Type Class = typeof(ScrollRect);
+        Type scrollRectType = typeof(ScrollRect);
         // Private ScrollRect fields, read by name through reflection; if Unity renames them these
         // lookups return null.
-        startPos = Class.GetField("m_ContentStartPosition", BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
-        prevPos = Class.GetField("m_PrevPosition", BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
-        velocity = Class.GetField("m_Velocity", BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
+        startPos = scrollRectType.GetField("m_ContentStartPosition", BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
+        prevPos = scrollRectType.GetField("m_PrevPosition", BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
+        velocity = scrollRectType.GetField("m_Velocity", BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
     }
 
     protected override void onDestroy() {

@@ -29,12 +29,11 @@ public class SlideBanner : MonoBehaviour
 		// differ from the order of the Banners list.
 		List<string> list = MixDataManager.getInstance ().Banners;
 		for (int i = 0; i < list.Count; i++) {
-			// The list index is passed as the id, and the callback casts it back to int before
-			// AddItem.
+			// The list index is passed as the id, and the callback hands it on to AddItem.
 			FileManager.getInstance ().LoadTexture (i, list [i], true, (long _id, Texture2D texture) => {
 				if (texture != null)
 				{
-					AddItem ((int) _id, texture);
+					AddItem (_id, texture);
 				}
 			});
 		}

@@ -55,7 +55,7 @@ namespace Option
                 {
                     if (btn.onShiftOption())
                     {
-                        onSelectChanged(btn != null ? btn.Option : null);
+                        onSelectChanged(btn.Option);
                     }
                 }
                 else
